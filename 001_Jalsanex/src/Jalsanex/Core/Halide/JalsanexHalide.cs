@@ -1,0 +1,294 @@
+using System.Drawing;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
+using Microsoft.AspNetCore.Html;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.StaticFiles;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using OtpNet;
+using Jalsanex.Core.Services;
+using Umbraco.Cms.Core;
+using Umbraco.Cms.Core.Cache;
+using Umbraco.Cms.Core.Models;
+using Umbraco.Cms.Core.Models.PublishedContent;
+using Umbraco.Cms.Core.Services;
+using Umbraco.Cms.Core.Web;
+using Umbraco.Cms.Web.Common.PublishedModels;
+using Umbraco.Extensions;
+using Environment = System.Environment;
+
+
+namespace Jalsanex.Core.Halide;
+
+
+/*===== CACHE HELPERS =====*/
+
+public static class CacheHelpers
+{
+	public static string MakeContentCacheKey(Guid? rootNodeKey = null, Guid? pageKey = null, Guid? blockKey = null, string category = "")
+	{
+		// Segments appear only for supplied parts and always in this order, so keys differ between
+		// calls that set different parts.
+		return "content" + (rootNodeKey == null ? string.Empty : "-" + rootNodeKey) + (pageKey == null ? string.Empty : "-" + pageKey) + (blockKey == null ? string.Empty : "-" + blockKey) + (category == string.Empty ? string.Empty : "-" + category.MakeSlug());
+	}
+	
+	public static string MakeSiteCacheKey(Guid rootNodeKey, string category = "")
+	{
+		return "site-" + rootNodeKey.ToString().ToLower() + (category == string.Empty ? string.Empty : "-" + category.MakeSlug());
+	}
+	
+	public static string MakePlatformCacheKey(string category = "")
+	{
+		return "platform" + (category == string.Empty ? string.Empty : "-" + category.MakeSlug());
+	}
+	
+	public static bool ItemExists(this IAppPolicyCache? cache, string key)
+	{
+		// A cached null value counts as missing.
+		return cache?.Get(key) != null;
+	}
+	
+	public static T SafeGetCacheItem<T>(this IAppPolicyCache? cache, string key, T defaultValue)
+	{
+		if (cache != null && cache.ItemExists(key))
+		{
+			try
+			{
+				// An exact type match returns directly; otherwise a typed get is tried, then
+				// conversion of the value's ToString(), then defaultValue.
+				var inferredType = cache.GetCacheItem<object>(key);
+				var inferredTypeName = inferredType?.GetType();
+				var defaultValueName = typeof(T);
+				if (inferredTypeName == defaultValueName)
+				{
+					return cache.GetCacheItem<T>(key);
+				}
+				try
+				{
+					var safeGetValue = cache.GetCacheItem<T>(key);
+					if (safeGetValue != null)
+					{
+						return safeGetValue;
+					}
+				}
+				catch
+				{
+					//fail silently
+				}
+				var tempValueToString = (inferredType != null ? inferredType.ToString() : null) ?? string.Empty;
+				// Converting a string to T throws for types that cannot be converted; the outer
+				// catch then returns defaultValue.
+				var returnResult = (T) Convert.ChangeType(tempValueToString, typeof(T));
+				return returnResult;
+			}
+			catch
+			{
+				return defaultValue;
+			}
+		}
+		return defaultValue;
+	}
+}
+
+
+/*===== ENCODING HELPERS =====*/
+
+public static class Encoders
+{
+	public static string Base64Encode(this string input)
+	{
+		return Base64Encode(Encoding.UTF8.GetBytes(input));
+	}
+	
+	public static string Base64Encode(this byte[] input)
+	{
+		var result = string.Empty;
+		if (input == null)
+		{
+			return result;
+		}
+		// An empty array gives an empty string, the same as null.
+		if (input.Length > 0)
+		{
+			result = Convert.ToBase64String(input);
+		}
+		return result;
+	}
+	
+	public static string Base64DecodeToString(this string input)
+	{
+		var result = string.Empty;
+		if (input.HasValue())
+		{
+			// Throws FormatException on invalid Base64; it is not caught here.
+			var data = Convert.FromBase64String(input);
+			result = Encoding.UTF8.GetString(data);
+		}
+		return result;
+	}
+	
+	public static byte[]? Base64DecodeToBytes(this string input)
+	{
+		byte[]? result = null;
+		if (input.HasValue())
+		{
+			result = Convert.FromBase64String(input);
+		}
+		return result;
+	}
+
+	public static string Base64UrlEncode(this byte[] input)
+	{
+		var result = string.Empty;
+		if (input == null)
+		{
+			return result;
+		}
+		if (input.Length == 0)
+		{
+			return result;
+		}
+		result = Convert.ToBase64String(input);
+		if (!result.HasValue())
+		{
+			return result;
+		}
+		result = result.Split('=')[0]; // Remove any trailing '='s
+		result = result.Replace('+', '-'); // 62nd char of encoding
+		result = result.Replace('/', '_'); // 63rd char of encoding
+		return result;
+	}
+	
+	public static string Base64UrlEncode(this string input)
+	{
+		var result = string.Empty;
+		if (!input.HasValue())
+		{
+			return result;
+		}
+		var inputBytes = Encoding.UTF8.GetBytes(input);
+		result = inputBytes.Base64UrlEncode();
+		return result;
+	}
+	
+	public static byte[]? Base64UrlDecodeToBytes(this string input)
+	{
+		byte[]? result = null;
+		if (!input.HasValue())
+		{
+			return null;
+		}
+		var output = input;
+		output = output.Replace('-', '+'); // 62nd char of encoding
+		output = output.Replace('_', '/'); // 63rd char of encoding
+		// Valid unpadded Base64Url never has length % 4 == 1, so that case is rejected.
+		switch (output.Length % 4) // Pad with trailing '='s
+		{
+			case 0:
+				break; // No padding needed
+			case 2:
+				output += "==";
+				break; 
+			case 3:
+				output += "=";
+				break;
+			default:
+				throw new ArgumentOutOfRangeException("input", "Halide.Core.Secrets Error: Invalid Base64Url encoding");
+		}
+		result = Convert.FromBase64String(output); // Standard Base64 decoder
+		return result;
+	}
+	
+	public static string Base64UrlDecodeToString(this string input)
+	{
+		var result = string.Empty;
+		if (!input.HasValue())
+		{
+			return result;
+		}
+		var base64UrlDecoded = input.Base64UrlDecodeToBytes(); 
+		if (base64UrlDecoded != null)
+		{
+			result = Encoding.UTF8.GetString(base64UrlDecoded);
+		}
+		return result;
+	}
+	
+	/// <summary>
+	/// A GUID is 16 bytes, which gives 22 Base64Url characters, compared with 36 in the usual
+	/// format.
+	/// </summary>
+	public static string ShrinkGuid(this Guid guid)
+	{
+		return guid.ToByteArray().Base64UrlEncode();
+	}
+	
+	public static Guid? ExpandGuid(this string tinyGuid)
+	{
+		Guid? result = null;
+		if (!tinyGuid.HasValue())
+		{
+			return result;
+		}
+		var encoded = tinyGuid.Base64UrlDecodeToBytes();
+		// Input that decodes to any length other than 16 bytes gives null rather than throwing.
+		if (encoded is { Length: 16 })
+		{
+			result = new Guid(encoded);
+		}
+		return result;
+	}
+	
+	public static Color HexToColor(this string hexString)
+	{
+		Color result = new();
+		if (hexString.IndexOf('#') != -1)
+		{
+			hexString = hexString.Replace("#", string.Empty);
+		}
+		if (hexString.Length != 6)
+		{
+			return result; //invalid string
+		}
+		// convert hex numbers to real numbers
+		int red = int.Parse(hexString[..2], NumberStyles.AllowHexSpecifier);
+		int green = int.Parse(hexString.Substring(2, 2), NumberStyles.AllowHexSpecifier);
+		int blue = int.Parse(hexString.Substring(4, 2), NumberStyles.AllowHexSpecifier);
+		result = Color.FromArgb(red, green, blue);
+		return result;
+	}
+
+	public static Color DarkenColor(this Color color, float percentage)
+	{
+		if (percentage is > 0 and <= 100)
+		{
+			// Scales each channel toward 0, for example R=200 at 25 gives 150. Alpha is dropped.
+			return Color.FromArgb((int)((color.R / 100.0f) * (100.0f - percentage)), (int)((color.G / 100.0f) * (100.0f - percentage)), (int)((color.B / 100.0f) * (100.0f - percentage)));
+		}
+		return color;
+	}
+	
+	public static Color LightenColor(this Color color, float percentage)
+	{
+		if (percentage is > 0 and <= 100)
+		{
+			// Moves each channel toward 255, for example R=55 at 50 gives 155. Alpha is dropped.
+			return Color.FromArgb((int)(color.R + ((255 - color.R) / 100.0f) * percentage), (int)(color.G + ((255 - color.G) / 100.0f) * percentage), (int)(color.B + ((255 - color.B) / 100.0f) * percentage));
+		}
+		return color;
+	}
+}
+
+
+/*===== HTML HELPERS =====*/
+
+public static class HtmlHelpers
+{
+	public static HtmlString RawAttribute(this IHtmlHelper html, string markup, string quoteChar = "\"", string escapedChar = "&quot;")
+	{
+		return new HtmlString(markup.ForAttribute(quoteChar, escapedChar));
+	}
+}

@@ -1,0 +1,50 @@
+using System.Linq;
+using Jalsanex.Helpers.Schema.Configurations;
+using Jalsanex.Helpers.Schema.Helpers;
+using Jalsanex.Services;
+using Umbraco.Cms.Core;
+using Umbraco.Cms.Core.Models;
+using Umbraco.Cms.Core.PropertyEditors;
+using Umbraco.Cms.Core.Services;
+using Umbraco.Cms.Core.Strings;
+
+namespace Jalsanex.Helpers.Schema;
+
+/// <summary>
+/// Creates the categories repeatable text string data type.
+/// </summary>
+public static class UmbracoSchemaMultipleTextStrings
+{
+    public static bool CreateUpdate(GlobalStateService globalStateService)
+    {
+        var editor = globalStateService.PropertyEditorCollection
+            .FirstOrDefault(p => p.Alias == "Umbraco.MultipleTextstring");
+
+        // Without the core editor registered there is nothing to build the data type from, so the
+        // method fails.
+        if (editor is null)
+        {
+            return false;
+        }
+
+        try
+        {
+            // Parent id -1 places the data type at the root.
+            var dataType = new DataType(editor, globalStateService.ConfigurationEditorJsonSerializer, -1)
+            {
+                Key = Identifiers.CategoriesMultipleTextStrings[0],
+                Name = Identifiers.CategoriesMultipleTextStrings.Name
+            };
+
+            // The task is discarded, so a failure inside CreateAsync does not reach this catch,
+            // and true is returned regardless.
+            _ = globalStateService.DataTypeService.CreateAsync(dataType, Umbraco.Cms.Core.Constants.Security.SuperUserKey);
+
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+namespace Umbraco.Cms.Web.Common.PublishedModels
+{
+	using System;
+	using System.Linq.Expressions;
+	using System.CodeDom.Compiler;
+	using System.Diagnostics.CodeAnalysis;
+	using Umbraco.Cms.Core;
+	using Umbraco.Cms.Core.Models;
+	using Umbraco.Cms.Core.Models.Blocks;
+	using Umbraco.Cms.Core.Models.PublishedContent;
+	using Umbraco.Cms.Core.PublishedCache;
+	using Umbraco.Cms.Infrastructure.ModelsBuilder;
+	using Umbraco.Cms.Core.Strings;
+	using Umbraco.Extensions;
+	
+	/// <summary>Form</summary>
+	[PublishedModel("forms")]
+	public class Forms : PublishedContentModel
+	{
+		// helpers
+		#pragma warning disable 0109 // new is redundant
+		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
+		public const string ModelTypeAlias = "forms";
+		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
+		public const PublishedItemType ModelItemType = PublishedItemType.Content;
+		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
+		[return: MaybeNull]
+		public new static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
+			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
+		[return: MaybeNull]
+		public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<Forms, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType(GetModelContentType(publishedSnapshotAccessor), selector);
+		#pragma warning restore 0109
+	
+		private IPublishedValueFallback _publishedValueFallback;
+	
+		#region Constructor
+	
+		public Forms(IPublishedContent content, IPublishedValueFallback publishedValueFallback)
+			: base(content, publishedValueFallback)
+		{
+			_publishedValueFallback = publishedValueFallback;
+		}
+		#endregion
+	
+		#region Properties
+	
+		///<summary>
+		/// Your Akismet API Key
+		///</summary>
+		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
+		[ImplementPropertyType("akismetAPIKey")]
+		[return: MaybeNull]
+		public virtual string AkismetApikey => this.Value<string>(_publishedValueFallback, "akismetAPIKey");
+		#endregion
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq.Expressions;
+using Umbraco.Cms.Core.Models.PublishedContent;
+using Umbraco.Cms.Core.PublishedCache;
+using Umbraco.Cms.Infrastructure.ModelsBuilder;
+using Umbraco.Extensions;
+
+namespace Umbraco.Cms.Web.Common.PublishedModels
+{
+    [PublishedModel("youTubeBlock")]
+    public class YouTubeBlock : PublishedElementModel
+    {
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        public const string ModelTypeAlias = "youTubeBlock";
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        public const PublishedItemType ModelItemType = PublishedItemType.Content;
+
+        private IPublishedValueFallback _publishedValueFallback;
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        [return: MaybeNull]
+        public static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
+            => PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        [return: MaybeNull]
+        public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<YouTubeBlock, TValue>> selector)
+            => PublishedModelUtility.GetModelPropertyType(GetModelContentType(publishedSnapshotAccessor), selector);
+
+        public YouTubeBlock(IPublishedElement content, IPublishedValueFallback publishedValueFallback)
+            : base(content, publishedValueFallback)
+        {
+            _publishedValueFallback = publishedValueFallback;
+        }
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        [MaybeNull]
+        [ImplementPropertyType("caption")]
+        public virtual string Caption => this.Value<string>(_publishedValueFallback, "caption");
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        [ImplementPropertyType("useRoundedCorners")]
+        public virtual bool UseRoundedCorners => this.Value<bool>(_publishedValueFallback, "useRoundedCorners");
+
+        [GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
+        [MaybeNull]
+        [ImplementPropertyType("youTubeVideo")]
+        public virtual object YouTubeVideo => this.Value(_publishedValueFallback, "youTubeVideo");
+    }
+}
