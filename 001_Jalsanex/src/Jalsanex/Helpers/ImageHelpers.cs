@@ -296,14 +296,14 @@ public static class ImageHelpers
         return imageSrc;
     }
 
-    public static string SimpleImageMarkup(this IPublishedElement content, string propName, WebAppSettings websiteSettings, SimpleImageSettings imageSettings, string? culture = null, string? segment = null)
+    public static string SimpleImageMarkup(this IPublishedElement content, string propName, WebAppService websiteSettings, SimpleImageSettings imageSettings, string? culture = null, string? segment = null)
     {
         string value = string.Empty;
         if (content is not null && !string.IsNullOrEmpty(propName))
             value = content.Value<MediaWithCrops>(propName, culture).SimpleImageMarkup(websiteSettings, imageSettings, culture, segment);
         return value;
     }
-    public static string SimpleImageMarkup(this MediaWithCrops mediaWithCrops, WebAppSettings webAppSettings, SimpleImageSettings imageSettings, string? culture = null, string? segment = null, Fallback fallback = default)
+    public static string SimpleImageMarkup(this MediaWithCrops mediaWithCrops, WebAppService webAppSettings, SimpleImageSettings imageSettings, string? culture = null, string? segment = null, Fallback fallback = default)
     {
         string result = string.Empty;
         // Missing settings or missing media content give an empty string, not markup.

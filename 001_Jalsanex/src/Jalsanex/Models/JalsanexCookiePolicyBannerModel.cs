@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Http;
-using Jalsanex.Constants;
 using Jalsanex.Extensions;
 using Jalsanex.Services;
 

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using System.Collections.Generic;
-using Jalsanex.Constants;
 using Jalsanex.Extensions;
 using Jalsanex.Services;
 using Umbraco.Cms.Core.Models;

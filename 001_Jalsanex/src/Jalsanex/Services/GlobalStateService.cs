@@ -31,6 +31,7 @@ using Umbraco.Cms.Core.Strings;
 using Umbraco.Cms.Core.Web;
 using Umbraco.Cms.Infrastructure.Scoping;
 using Umbraco.Extensions;
+using IScopeProvider = Umbraco.Cms.Infrastructure.Scoping.IScopeProvider;
 
 namespace Jalsanex.Services
 {
@@ -63,8 +64,6 @@ namespace Jalsanex.Services
 		public IDomainService DomainService { get; }
 
 		public IExamineManager ExamineManager { get; }
-
-		public IFileService FileService { get; }
 
 		public IHttpContextAccessor HttpContextAccessor { get; }
 
@@ -196,7 +195,7 @@ namespace Jalsanex.Services
 			DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
 		};
 
-		public GlobalStateService(IUmbracoContextFactory umbracoContextFactory, IConfigurationEditorJsonSerializer configurationEditorJsonSerializer, IContentService contentService, IContentTypeService contentTypeService, IDataValueEditorFactory dataValueEditorFactory, IDataTypeService dataTypeService, DistributedCache distributedCache, IDomainService domainService, IMediaService mediaService, IMediaTypeService mediaTypeService, IFileService fileService, ITemplateService templateService, IExamineManager examineManager, IImageUrlGenerator imageUrlGenerator, ILanguageService languageService, AppCaches appCaches, IOptionsMonitor<GlobalSettings> globalSettings, PropertyEditorCollection propertyEditorCollection, IVariationContextAccessor variationContextAccessor, IWebHostEnvironment webHostEnvironment, IHttpContextAccessor httpContextAccessor, MediaFileManager mediaFileManager, IMemberService memberService, IShortStringHelper shortStringHelper, IContentTypeBaseServiceProvider contentTypeBaseServiceProvider, ICoreScopeProvider coreScopeProvider, IScopeProvider scopeProvider, ILogger<GlobalStateService> logger, IConfiguration configuration, MediaUrlGeneratorCollection mediaUrlGeneratorCollection, IJsonSerializer jsonSerializer, IServiceProvider serviceProvider, IPublishedContentQueryAccessor publishedContentQueryAccessor, IDocumentUrlService documentUrlService)
+		public GlobalStateService(IUmbracoContextFactory umbracoContextFactory, IConfigurationEditorJsonSerializer configurationEditorJsonSerializer, IContentService contentService, IContentTypeService contentTypeService, IDataValueEditorFactory dataValueEditorFactory, IDataTypeService dataTypeService, DistributedCache distributedCache, IDomainService domainService, IMediaService mediaService, IMediaTypeService mediaTypeService, ITemplateService templateService, IExamineManager examineManager, IImageUrlGenerator imageUrlGenerator, ILanguageService languageService, AppCaches appCaches, IOptionsMonitor<GlobalSettings> globalSettings, PropertyEditorCollection propertyEditorCollection, IVariationContextAccessor variationContextAccessor, IWebHostEnvironment webHostEnvironment, IHttpContextAccessor httpContextAccessor, MediaFileManager mediaFileManager, IMemberService memberService, IShortStringHelper shortStringHelper, IContentTypeBaseServiceProvider contentTypeBaseServiceProvider, ICoreScopeProvider coreScopeProvider, IScopeProvider scopeProvider, ILogger<GlobalStateService> logger, IConfiguration configuration, MediaUrlGeneratorCollection mediaUrlGeneratorCollection, IJsonSerializer jsonSerializer, IServiceProvider serviceProvider, IPublishedContentQueryAccessor publishedContentQueryAccessor, IDocumentUrlService documentUrlService)
 		{
 			AppCaches = appCaches;
 			Configuration = configuration;
@@ -210,7 +209,6 @@ namespace Jalsanex.Services
 			DistributedCache = distributedCache;
 			DomainService = domainService;
 			ExamineManager = examineManager;
-			FileService = fileService;
 			HttpContextAccessor = httpContextAccessor;
 			ImageUrlGenerator = imageUrlGenerator;
 			JsonSerializer = jsonSerializer;

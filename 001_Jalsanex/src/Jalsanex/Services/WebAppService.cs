@@ -123,14 +123,13 @@ public sealed class WebAppService : EntityBase
 
     public IExamineManager ExamineManager => GlobalStateService.ExamineManager;
 
-    public IFileService FileService => GlobalStateService.FileService;
     public IHttpContextAccessor HttpContextAccessor => GlobalStateService.HttpContextAccessor;
 
     public IImageUrlGenerator ImageUrlGenerator => GlobalStateService.ImageUrlGenerator;
 
     public IJsonSerializer JsonSerializer => GlobalStateService.JsonSerializer;
 
-    public ILocalizationService LocalizationService => GlobalStateService.LocalizationService;
+    public ILanguageService LocalizationService => GlobalStateService.LanguageService;
 
     public Microsoft.Extensions.Logging.ILogger<GlobalStateService> Logger => GlobalStateService.Logger;
 

@@ -1,9 +1,9 @@
 using System.Net;
 using System.Text.Json.Serialization;
 
-namespace Jalsanex.Core.Models;
+namespace Jalsanex.Models;
 
-// Used with Jalsanex.Core.Helpers.RestHelpers.BadRequestContentResult
+// Used with Jalsanex.Helpers.RestHelpers.BadRequestContentResult
 [JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.CamelCase, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingDefault)]
 [JsonSerializable(typeof(RestResponseBase))]
 public partial class RestResponseBaseJsonSerializerContext : JsonSerializerContext

@@ -3,7 +3,7 @@ using System.Net;
 using System.Text.Json.Serialization;
 using Jalsanex.Core.Halide;
 
-namespace Jalsanex.Core.Models
+namespace Jalsanex.Models
 {
 	///<summary>
 	/// Standardized method for returning a REST response, compatible with Not Found and Error too!

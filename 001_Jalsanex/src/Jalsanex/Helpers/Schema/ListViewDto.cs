@@ -44,3 +44,12 @@ public sealed class ListViewDto
     public List<IncludePropertyDto> IncludeProperties { get; set; } = new();
     public List<LayoutDto> Layouts { get; set; } = new();
 }
+
+public sealed class LayoutDto
+{
+    public string Name { get; set; } = string.Empty;
+    public string Path { get; set; } = string.Empty;
+    public string Icon { get; set; } = string.Empty;
+    public bool IsSystem { get; set; }
+    public bool Selected { get; set; }
+}

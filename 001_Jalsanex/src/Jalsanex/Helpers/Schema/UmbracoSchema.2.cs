@@ -21,8 +21,6 @@ namespace Jalsanex.Helpers.Schema;
 
 public static partial class UmbracoSchema
 {
-    public const int SchemaVersion = 16002;
-
     /// <summary>
     /// Creates or updates the Umbraco schema to the latest version.
     /// </summary>

@@ -11,7 +11,7 @@ namespace Jalsanex.Helpers.Schema
     /// returns true only when its steps finish without an exception. It returns false when a
     /// required template is missing, when the definition is rejected, or when any call throws.
     /// </summary>
-    public static class UmbracoSchema
+    public static partial class UmbracoSchema
     {
         #region Document Types
         /// <summary>

@@ -6,7 +6,7 @@ using Umbraco.Cms.Core.PropertyEditors;
 using Umbraco.Cms.Core.Services;
 using Umbraco.Cms.Web.Common.PublishedModels;
 using Umbraco.Extensions;
-using static Jalsanex.Constants.Identifiers;
+using static Jalsanex.Identifiers;
 
 namespace Jalsanex.Helpers.Schema {
   /// <summary>

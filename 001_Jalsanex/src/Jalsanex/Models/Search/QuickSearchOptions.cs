@@ -1,4 +1,5 @@
 using Jalsanex.Models.Settings;
+using Jalsanex.Services;
 using Umbraco.Cms.Core;
 
 namespace Jalsanex.Models.Search;
@@ -8,7 +9,7 @@ public sealed class QuickSearchOptions
     /// <summary>
     /// GetResults returns an empty list when this is null, so it is required.
     /// </summary>
-    public WebAppSettings? WebAppSettings { get; set; }
+    public WebAppService? WebAppSettings { get; set; }
     public string   IndexName             { get; set; } = Constants.UmbracoIndexes.ExternalIndexName;
     public string   Category              { get; set; } = "content";
     public string   ContentTypeAlias      { get; set; } = string.Empty;

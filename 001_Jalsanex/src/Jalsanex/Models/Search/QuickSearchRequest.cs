@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Jalsanex.Models.Settings;
+using Jalsanex.Services;
 using Umbraco.Extensions;
 
 namespace Jalsanex.Models.Search
@@ -20,7 +21,7 @@ namespace Jalsanex.Models.Search
         /// Initialized with null! only to silence nullable warnings; the value stays null until a
         /// caller assigns it, so it must be set before use.
         /// </summary>
-        public WebAppSettings WebAppSettings { get; set; } = null!;
+        public WebAppService WebAppSettings { get; set; } = null!;
         public int Skip { get; set; }
     }
 }

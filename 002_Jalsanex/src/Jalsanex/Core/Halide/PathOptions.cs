@@ -8,6 +8,7 @@ namespace Jalsanex.Core.Halide
 	[Flags]
     public enum PathOptions : byte
     {
+        None = 0,
         Path = 1,
         Hidden = 2,
         System = 4

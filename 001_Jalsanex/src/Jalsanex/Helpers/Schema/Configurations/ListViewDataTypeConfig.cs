@@ -41,3 +41,18 @@ public class ListViewProperty
     public string NameTemplate { get; set; }
     public bool IsSystem { get; set; }
 }
+
+public static class ListViewDefaults
+{
+    /// <summary>
+    /// A new list view allows every bulk action, as the back office does.
+    /// </summary>
+    public sealed class BulkActionPermissions
+    {
+        public bool AllowBulkPublish { get; set; } = true;
+        public bool AllowBulkUnpublish { get; set; } = true;
+        public bool AllowBulkCopy { get; set; } = true;
+        public bool AllowBulkMove { get; set; } = true;
+        public bool AllowBulkDelete { get; set; } = true;
+    }
+}

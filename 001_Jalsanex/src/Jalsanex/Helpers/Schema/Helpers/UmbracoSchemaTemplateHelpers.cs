@@ -13,7 +13,7 @@ public static class UmbracoSchemaTemplateHelpers
     /// The key is tried first. The alias is used only when the key is missing or empty, finds
     /// nothing, or throws. Returns null when both fail, and errors are never raised.
     /// </summary>
-    public static async Task<ITemplate> GetTemplateAsync(this IFileService fileService, ITemplateService templateService, string alias, Guid? key)
+    public static async Task<ITemplate> GetTemplateAsync(this ITemplateService templateService, string alias, Guid? key)
     {
         ITemplate result = null;
 
