@@ -3,6 +3,7 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Http;
 using Umbraco.Cms.Core.Cache;
 using Umbraco.Extensions;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Halide;
 

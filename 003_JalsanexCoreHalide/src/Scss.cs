@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Text;
 using Microsoft.AspNetCore.Hosting;
 using Serilog;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Halide;
 

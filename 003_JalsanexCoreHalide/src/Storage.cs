@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Halide {
     public static class Storage {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
 using Umbraco.Extensions;
+using Jalsanex.Core.Halide;
 
 namespace Jalsanex.Extensions
 {

@@ -6,7 +6,7 @@ using System.IO;
 using Newtonsoft.Json.Bson;
 using System.Reflection;
 
-namespace Jalsanex.Core.Halide
+namespace Jalsanex.Extensions
 {
     /// <summary>
     /// Custom wrapper for Objects (<see cref="System.Object"/>) operations.
@@ -223,6 +223,30 @@ namespace Jalsanex.Core.Halide
         /// <param name="type"></param>
         /// <returns></returns>
         public static Type GetUnderlyingType(this Type type) => type.GetElementType() ?? type.GetGenericArguments().FirstOrDefault() ?? type;
+
+        /// <summary>
+        /// Gets the classes in the loaded assemblies that can be created and derive from a base class, or implement an interface.
+        /// </summary>
+        /// <param name="baseType">Base class or interface.</param>
+        /// <param name="isInterface">Match types that implement the interface rather than subclasses. (OPTIONAL, Default = false)</param>
+        /// <returns>Non-abstract classes.</returns>
+        public static IEnumerable<Type> GetInheritedTypes(this Type baseType, bool isInterface = false)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(a =>
+                {
+                    try
+                    {
+                        return a.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        return e.Types.Where(t => t != null);
+                    }
+                })
+                .Where(t => t.IsClass && !t.IsAbstract && (isInterface ? baseType.IsAssignableFrom(t) : t.IsSubclassOf(baseType)));
+        }
 
 
         /// <summary>
