@@ -44,13 +44,13 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		/// </summary>
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public static new IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
-			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public static new IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache)
+			=> PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public static new IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<BlockContentPageChildrenListView, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType<BlockContentPageChildrenListView, TValue>(GetModelContentType(publishedSnapshotAccessor), selector);
+		public static new IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<BlockContentPageChildrenListView, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType<BlockContentPageChildrenListView, TValue>(GetModelContentType(contentTypeCache), selector);
 
 		///<summary>
 		/// Content Blocks

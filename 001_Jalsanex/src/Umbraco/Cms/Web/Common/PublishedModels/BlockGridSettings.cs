@@ -42,13 +42,13 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		/// </summary>
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public static new IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
-			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public static new IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache)
+			=> PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public static new IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<BlockGridSettings, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType<BlockGridSettings, TValue>(GetModelContentType(publishedSnapshotAccessor), selector);
+		public static new IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<BlockGridSettings, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType<BlockGridSettings, TValue>(GetModelContentType(contentTypeCache), selector);
 
 		///<summary>
 		/// Cell style: Style CSS for cell, wrapping row and block itself. Should NOT specify grid placement for the given cell, or anything that manipulates the row span or column span of the block.

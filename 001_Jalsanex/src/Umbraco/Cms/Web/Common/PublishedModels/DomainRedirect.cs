@@ -27,8 +27,8 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [return: global::System.Diagnostics.CodeAnalysis.MaybeNull]
-        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedContentType GetModelContentType(global::Umbraco.Cms.Core.PublishedCache.IPublishedSnapshotAccessor publishedSnapshotAccessor)
-            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedContentType GetModelContentType(global::Umbraco.Cms.Core.PublishedCache.IPublishedContentTypeCache contentTypeCache)
+            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
         /// <summary>
         /// Selector must name a DomainRedirect property; the result is null if the type lookup
@@ -36,8 +36,8 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [return: global::System.Diagnostics.CodeAnalysis.MaybeNull]
-        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedPropertyType GetModelPropertyType<TValue>(global::Umbraco.Cms.Core.PublishedCache.IPublishedSnapshotAccessor publishedSnapshotAccessor, global::System.Linq.Expressions.Expression<global::System.Func<DomainRedirect, TValue>> selector)
-            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelPropertyType(GetModelContentType(publishedSnapshotAccessor), selector);
+        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedPropertyType GetModelPropertyType<TValue>(global::Umbraco.Cms.Core.PublishedCache.IPublishedContentTypeCache contentTypeCache, global::System.Linq.Expressions.Expression<global::System.Func<DomainRedirect, TValue>> selector)
+            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelPropertyType(GetModelContentType(contentTypeCache), selector);
     
         /// <summary>
         /// Built per block element; each rule is one element holding its Source, Destination and

@@ -43,12 +43,12 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: System.Diagnostics.CodeAnalysis.MaybeNull]
-		public static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor) => PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public static IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache) => PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: System.Diagnostics.CodeAnalysis.MaybeNull]
-		public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<Settings, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType<Settings, TValue>(GetModelContentType(publishedSnapshotAccessor), selector);
+		public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<Settings, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType<Settings, TValue>(GetModelContentType(contentTypeCache), selector);
 
 		///<inheritdoc />
 		public Settings(IPublishedContent content, IPublishedValueFallback publishedValueFallback)

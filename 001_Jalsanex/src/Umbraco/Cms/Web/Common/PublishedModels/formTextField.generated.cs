@@ -45,13 +45,13 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		/// <summary>Static getter for model type</summary>
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: MaybeNull]
-		public new static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
-			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public new static IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache)
+			=> PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: MaybeNull]
-		public new static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<FormTextField, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType<FormTextField, TValue>(GetModelContentType(publishedSnapshotAccessor), selector);
+		public new static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<FormTextField, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType<FormTextField, TValue>(GetModelContentType(contentTypeCache), selector);
 
 		///<summary>
 		/// Autocomplete Attribute
