@@ -53,14 +53,14 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("appleTouchIcon")]
-        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? AppleTouchIcon => global::Umbraco.Extensions.PublishedContentExtensions.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(this, _publishedValueFallback, "appleTouchIcon");
+        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? AppleTouchIcon => this.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(_publishedValueFallback, "appleTouchIcon");
 
         ///<summary>
         /// Help/warning for Brand colors
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("companyBrandingHelp")]
-        public virtual string? CompanyBrandingHelp => global::Umbraco.Extensions.PublishedContentExtensions.Value<string?>(this, _publishedValueFallback, "companyBrandingHelp");
+        public virtual string? CompanyBrandingHelp => this.Value<string?>(_publishedValueFallback, "companyBrandingHelp");
 
         /// <summary>
         /// Null when no media is picked; callers must check before reading a URL or crop. The value
@@ -68,7 +68,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("companyLogo")]
-        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? CompanyLogo => global::Umbraco.Extensions.PublishedContentExtensions.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(this, _publishedValueFallback, "companyLogo");
+        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? CompanyLogo => this.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(_publishedValueFallback, "companyLogo");
 
         /// <summary>
         /// Separate picker from CompanyLogo; either may be set without the other, so each needs its
@@ -76,14 +76,14 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("companyLogoTall")]
-        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? CompanyLogoTall => global::Umbraco.Extensions.PublishedContentExtensions.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(this, _publishedValueFallback, "companyLogoTall");
+        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? CompanyLogoTall => this.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(_publishedValueFallback, "companyLogoTall");
 
         ///<summary>
         /// Help/warning for Favicon and Apple Touch Icon settings
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("faviconHelp")]
-        public virtual string? FaviconHelp => global::Umbraco.Extensions.PublishedContentExtensions.Value<string?>(this, _publishedValueFallback, "faviconHelp");
+        public virtual string? FaviconHelp => this.Value<string?>(_publishedValueFallback, "faviconHelp");
 
         /// <summary>
         /// The getter does no format check, so the name does not guarantee the picked file type.
@@ -91,6 +91,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("websiteAvatarPng")]
-        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? WebsiteAvatarPng => global::Umbraco.Extensions.PublishedContentExtensions.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(this, _publishedValueFallback, "websiteAvatarPng");
+        public virtual global::Umbraco.Cms.Core.Models.MediaWithCrops? WebsiteAvatarPng => this.Value<global::Umbraco.Cms.Core.Models.MediaWithCrops?>(_publishedValueFallback, "websiteAvatarPng");
     }
 }

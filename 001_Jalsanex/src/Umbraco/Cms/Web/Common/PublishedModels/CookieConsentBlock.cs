@@ -55,20 +55,20 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("acceptAllText")]
-        public virtual string? AcceptAllText => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "acceptAllText");
+        public virtual string? AcceptAllText => this.Value<string?>(_publishedValueFallback, "acceptAllText");
 
         ///<summary>
         /// Message describing why you use cookies
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("bannerMessage")]
-        public virtual global::Umbraco.Cms.Core.Strings.IHtmlEncodedString? BannerMessage => global::Umbraco.Extensions.PublishedElementExtensions.Value<global::Umbraco.Cms.Core.Strings.IHtmlEncodedString?>(this, _publishedValueFallback, "bannerMessage");
+        public virtual global::Umbraco.Cms.Core.Strings.IHtmlEncodedString? BannerMessage => this.Value<global::Umbraco.Cms.Core.Strings.IHtmlEncodedString?>(_publishedValueFallback, "bannerMessage");
 
         ///<summary>
         /// Text on required button
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("requiredButtonText")]
-        public virtual string? RequiredButtonText => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "requiredButtonText");
+        public virtual string? RequiredButtonText => this.Value<string?>(_publishedValueFallback, "requiredButtonText");
     }
 }

@@ -55,14 +55,14 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("bottomMargin")]
-        public virtual decimal BottomMargin => global::Umbraco.Extensions.PublishedElementExtensions.Value<decimal>(this, _publishedValueFallback, "bottomMargin");
+        public virtual decimal BottomMargin => this.Value<decimal>(_publishedValueFallback, "bottomMargin");
 
         ///<summary>
         /// Help text for Device Layout Options field
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("deviceLayoutOptionsHelp")]
-        public virtual string? DeviceLayoutOptionsHelp => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "deviceLayoutOptionsHelp");
+        public virtual string? DeviceLayoutOptionsHelp => this.Value<string?>(_publishedValueFallback, "deviceLayoutOptionsHelp");
 
         /// <summary>
         /// Free text with no set of allowed values in this code; compare it as the editor entered
@@ -70,27 +70,27 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("deviceSize")]
-        public virtual string? DeviceSize => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "deviceSize");
+        public virtual string? DeviceSize => this.Value<string?>(_publishedValueFallback, "deviceSize");
 
         /// <summary>
         /// Like the margins, an unset width reads as 0, and the getter adds no range check.
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("elasticWidth")]
-        public virtual decimal ElasticWidth => global::Umbraco.Extensions.PublishedElementExtensions.Value<decimal>(this, _publishedValueFallback, "elasticWidth");
+        public virtual decimal ElasticWidth => this.Value<decimal>(_publishedValueFallback, "elasticWidth");
 
         /// <summary>
         /// One value covers both sides, so left and right cannot differ. An empty field yields 0.
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("leftRightMargins")]
-        public virtual decimal LeftRightMargins => global::Umbraco.Extensions.PublishedElementExtensions.Value<decimal>(this, _publishedValueFallback, "leftRightMargins");
+        public virtual decimal LeftRightMargins => this.Value<decimal>(_publishedValueFallback, "leftRightMargins");
 
         /// <summary>
         /// An unset value yields 0, the same as a value the editor set to zero.
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("topMargin")]
-        public virtual decimal TopMargin => global::Umbraco.Extensions.PublishedElementExtensions.Value<decimal>(this, _publishedValueFallback, "topMargin");
+        public virtual decimal TopMargin => this.Value<decimal>(_publishedValueFallback, "topMargin");
     }
 }

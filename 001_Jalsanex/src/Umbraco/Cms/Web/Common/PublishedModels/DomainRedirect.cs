@@ -55,14 +55,14 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("code")]
-        public virtual string? Code => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "code");
+        public virtual string? Code => this.Value<string?>(_publishedValueFallback, "code");
 
         ///<summary>
         /// Redirects to this destination.
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("destination")]
-        public virtual string? Destination => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "destination");
+        public virtual string? Destination => this.Value<string?>(_publishedValueFallback, "destination");
 
         /// <summary>
         /// Nullable with no format check here; callers matching requests against it must handle
@@ -70,6 +70,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("source")]
-        public virtual string? Source => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "source");
+        public virtual string? Source => this.Value<string?>(_publishedValueFallback, "source");
     }
 }

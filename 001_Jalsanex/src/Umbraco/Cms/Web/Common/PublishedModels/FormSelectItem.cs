@@ -52,7 +52,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[ImplementPropertyType("displayText")]
 		[return: MaybeNull]
-		public virtual string DisplayText => global::Umbraco.Extensions.PublishedElementExtensions.Value<string>(this, _publishedValueFallback, "displayText");
+		public virtual string DisplayText => this.Value<string>(_publishedValueFallback, "displayText");
 	
 		///<summary>
 		/// Value
@@ -60,7 +60,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[ImplementPropertyType("value")]
 		[return: MaybeNull]
-		public virtual string Value => global::Umbraco.Extensions.PublishedElementExtensions.Value<string>(this, _publishedValueFallback, "value");
+		public virtual string Value => this.Value<string>(_publishedValueFallback, "value");
 		#endregion
 	}
 }

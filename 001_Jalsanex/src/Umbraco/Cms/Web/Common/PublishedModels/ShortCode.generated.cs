@@ -57,7 +57,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[MaybeNull]
 		[ImplementPropertyType("shortCodeHelp")]
-		public virtual string ShortCodeHelp => PublishedContentExtensions.Value<string>(this, _publishedValueFallback, "shortCodeHelp");
+		public virtual string ShortCodeHelp => this.Value<string>(_publishedValueFallback, "shortCodeHelp");
 
 		///<summary>
 		/// Value
@@ -65,6 +65,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[MaybeNull]
 		[ImplementPropertyType("value")]
-		public virtual string Value => PublishedContentExtensions.Value<string>(this, _publishedValueFallback, "value");
+		public virtual string Value => this.Value<string>(_publishedValueFallback, "value");
 	}
 }
