@@ -81,6 +81,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		/// <summary>Configure Map For Content (Leave Empty If Dynamic)</summary>
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "9.3.1+3a269ed3293c8e22bd9a546f424402c0a491964f")]
 		[return: MaybeNull]
-		public static object GetWebMetadataHelp(IPageMetadata that, IPublishedValueFallback publishedValueFallback) => that.Value(publishedValueFallback, "webMetadataHelp");
+		public static string GetWebMetadataHelp(IPageMetadata that, IPublishedValueFallback publishedValueFallback) => that.Value<string>(publishedValueFallback, "webMetadataHelp");
 	}
 }
