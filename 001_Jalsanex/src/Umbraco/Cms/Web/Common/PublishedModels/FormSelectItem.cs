@@ -25,12 +25,12 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		public const PublishedItemType ModelItemType = PublishedItemType.Content;
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: MaybeNull]
-		public new static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
-			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public new static IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache)
+			=> PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[return: MaybeNull]
-		public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<FormSelectItem, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType(GetModelContentType(publishedSnapshotAccessor), selector);
+		public static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<FormSelectItem, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType(GetModelContentType(contentTypeCache), selector);
 		#pragma warning restore 0109
 	
 		private IPublishedValueFallback _publishedValueFallback;
@@ -52,7 +52,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[ImplementPropertyType("displayText")]
 		[return: MaybeNull]
-		public virtual string DisplayText => global::Umbraco.Extensions.PublishedElementExtensions.Value<string>(this, _publishedValueFallback, "displayText");
+		public virtual string DisplayText => this.Value<string>(_publishedValueFallback, "displayText");
 	
 		///<summary>
 		/// Value
@@ -60,7 +60,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[ImplementPropertyType("value")]
 		[return: MaybeNull]
-		public virtual string Value => global::Umbraco.Extensions.PublishedElementExtensions.Value<string>(this, _publishedValueFallback, "value");
+		public virtual string Value => this.Value<string>(_publishedValueFallback, "value");
 		#endregion
 	}
 }

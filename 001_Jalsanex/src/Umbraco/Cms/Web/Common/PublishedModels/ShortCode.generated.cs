@@ -34,12 +34,12 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		public new const PublishedItemType ModelItemType = PublishedItemType.Content;
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public new static IPublishedContentType GetModelContentType(IPublishedSnapshotAccessor publishedSnapshotAccessor)
-			=> PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+		public new static IPublishedContentType GetModelContentType(IPublishedContentTypeCache contentTypeCache)
+			=> PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 		[return: MaybeNull]
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
-		public new static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedSnapshotAccessor publishedSnapshotAccessor, Expression<Func<ShortCode, TValue>> selector)
-			=> PublishedModelUtility.GetModelPropertyType<ShortCode, TValue>(GetModelContentType(publishedSnapshotAccessor), selector);
+		public new static IPublishedPropertyType GetModelPropertyType<TValue>(IPublishedContentTypeCache contentTypeCache, Expression<Func<ShortCode, TValue>> selector)
+			=> PublishedModelUtility.GetModelPropertyType<ShortCode, TValue>(GetModelContentType(contentTypeCache), selector);
 #pragma warning restore 0109
 
 		private IPublishedValueFallback _publishedValueFallback;
@@ -57,7 +57,7 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[MaybeNull]
 		[ImplementPropertyType("shortCodeHelp")]
-		public virtual string ShortCodeHelp => PublishedContentExtensions.Value<string>(this, _publishedValueFallback, "shortCodeHelp");
+		public virtual string ShortCodeHelp => this.Value<string>(_publishedValueFallback, "shortCodeHelp");
 
 		///<summary>
 		/// Value
@@ -65,6 +65,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
 		[GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
 		[MaybeNull]
 		[ImplementPropertyType("value")]
-		public virtual string Value => PublishedContentExtensions.Value<string>(this, _publishedValueFallback, "value");
+		public virtual string Value => this.Value<string>(_publishedValueFallback, "value");
 	}
 }
