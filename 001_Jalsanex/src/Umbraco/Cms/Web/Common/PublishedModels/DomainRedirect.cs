@@ -27,8 +27,8 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [return: global::System.Diagnostics.CodeAnalysis.MaybeNull]
-        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedContentType GetModelContentType(global::Umbraco.Cms.Core.PublishedCache.IPublishedSnapshotAccessor publishedSnapshotAccessor)
-            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelContentType(publishedSnapshotAccessor, ModelItemType, ModelTypeAlias);
+        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedContentType GetModelContentType(global::Umbraco.Cms.Core.PublishedCache.IPublishedContentTypeCache contentTypeCache)
+            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelContentType(contentTypeCache, ModelItemType, ModelTypeAlias);
 
         /// <summary>
         /// Selector must name a DomainRedirect property; the result is null if the type lookup
@@ -36,8 +36,8 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [return: global::System.Diagnostics.CodeAnalysis.MaybeNull]
-        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedPropertyType GetModelPropertyType<TValue>(global::Umbraco.Cms.Core.PublishedCache.IPublishedSnapshotAccessor publishedSnapshotAccessor, global::System.Linq.Expressions.Expression<global::System.Func<DomainRedirect, TValue>> selector)
-            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelPropertyType(GetModelContentType(publishedSnapshotAccessor), selector);
+        public static global::Umbraco.Cms.Core.Models.PublishedContent.IPublishedPropertyType GetModelPropertyType<TValue>(global::Umbraco.Cms.Core.PublishedCache.IPublishedContentTypeCache contentTypeCache, global::System.Linq.Expressions.Expression<global::System.Func<DomainRedirect, TValue>> selector)
+            => global::Umbraco.Cms.Infrastructure.ModelsBuilder.PublishedModelUtility.GetModelPropertyType(GetModelContentType(contentTypeCache), selector);
     
         /// <summary>
         /// Built per block element; each rule is one element holding its Source, Destination and
@@ -55,14 +55,14 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("code")]
-        public virtual string? Code => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "code");
+        public virtual string? Code => this.Value<string?>(_publishedValueFallback, "code");
 
         ///<summary>
         /// Redirects to this destination.
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("destination")]
-        public virtual string? Destination => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "destination");
+        public virtual string? Destination => this.Value<string?>(_publishedValueFallback, "destination");
 
         /// <summary>
         /// Nullable with no format check here; callers matching requests against it must handle
@@ -70,6 +70,6 @@ namespace Umbraco.Cms.Web.Common.PublishedModels
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCode("Umbraco.ModelsBuilder.Embedded", "13.0.3+a0f3c15")]
         [global::Umbraco.Cms.Infrastructure.ModelsBuilder.ImplementPropertyTypeAttribute("source")]
-        public virtual string? Source => global::Umbraco.Extensions.PublishedElementExtensions.Value<string?>(this, _publishedValueFallback, "source");
+        public virtual string? Source => this.Value<string?>(_publishedValueFallback, "source");
     }
 }
