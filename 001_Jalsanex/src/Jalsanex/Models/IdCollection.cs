@@ -11,4 +11,9 @@ public sealed class IdCollection(string name, string alias, params Guid[] keys)
     public string Alias { get; } = alias;
 
     public Guid this[int index] => keys[index];
+
+    /// <summary>
+    /// The key of the item itself ([0]).
+    /// </summary>
+    public Guid NodeKey => keys[0];
 }
