@@ -49,6 +49,7 @@ public sealed class LayoutDto
 {
     public string Name { get; set; } = string.Empty;
     public string Path { get; set; } = string.Empty;
+    public string? CollectionView { get; set; }
     public string Icon { get; set; } = string.Empty;
     public bool IsSystem { get; set; }
     public bool Selected { get; set; }

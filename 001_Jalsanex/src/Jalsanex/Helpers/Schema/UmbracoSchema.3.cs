@@ -81,7 +81,7 @@ namespace Jalsanex.Helpers.Schema
                     docType.AddPropertyType(new PropertyTypeDto()
                     {
                         Key = Identifiers.PageSocialSharing[3],
-                        PropertyEditorAlias = Constants.PropertyEditors.Aliases.DropDownFlexible,
+                        PropertyEditorAlias = Constants.PropertyEditors.Aliases.DropDownListFlexible,
                         DataType = UmbracoSchemaDataTypeHelpers.GetDataType(dataTypeService, Identifiers.DropdownWebPageType),
                         ValueStorageType = ValueStorageType.Nvarchar,
                         VaryByCulture = true,

@@ -5,7 +5,6 @@ using Umbraco.Cms.Core.Models.Blocks;
 using Umbraco.Cms.Core.Models.PublishedContent;
 using Umbraco.Cms.Core.PropertyEditors;
 using Umbraco.Cms.Core.Services;
-using Umbraco.Cms.Web.Common.PublishedModels;
 using Umbraco.Extensions;
 using static Jalsanex.Identifiers;
 

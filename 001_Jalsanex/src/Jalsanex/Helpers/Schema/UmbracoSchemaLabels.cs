@@ -49,7 +49,7 @@ public static class UmbracoSchemaLabels
             {
                 Key = Identifiers.LabelBigInteger[0],
                 EditorName = Identifiers.LabelBigInteger.Name,
-                ValueType = ValueTypes.BigInt,
+                ValueType = ValueTypes.Bigint,
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
             });

@@ -34,7 +34,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Submissions",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -51,7 +51,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Forms",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -67,7 +67,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Menus",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -83,7 +83,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Blocks",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -99,9 +99,9 @@ public static class UmbracoSchemaListViews
                 TabName = "ShortCodes",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
-        // Unlike the other list views, this one passes throwExceptionIfDataTypeExists as true.
+        // Unlike the other list views, this one is for media (the themed image folder), so isMedia is true.
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
             {
@@ -120,7 +120,7 @@ public static class UmbracoSchemaListViews
                 TabName = "ThemedImages",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: true);
+            }, isMedia: true);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -136,7 +136,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Groups",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateListViewDataType(globalStateService.DataTypeService, new ListViewDataTypeConfig
@@ -152,7 +152,7 @@ public static class UmbracoSchemaListViews
                 TabName = "Categories",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
                 ConfigurationEditorJsonSerializer = globalStateService.ConfigurationEditorJsonSerializer
-            }, throwExceptionIfDataTypeExists: false);
+            }, isMedia: false);
 
         return result;
     }

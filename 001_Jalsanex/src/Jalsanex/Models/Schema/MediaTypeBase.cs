@@ -33,8 +33,25 @@ public class MediaTypeBase
   }
 
   /// <summary>
-  /// Get-only with no setter or constructor assignment shown, so as written it stays null and every
-  /// service call below is skipped or fails.
+  /// Takes the values from the DTO and creates or updates the media type at once; IsValid reports
+  /// whether that worked.
+  /// </summary>
+  public MediaTypeBase(MediaTypeDto dto) : this()
+  {
+    MediaTypeService = dto.MediaTypeService;
+    Key = dto.Key;
+    Name = dto.Name;
+    Description = dto.Description;
+    Alias = dto.Alias;
+    Icon = dto.Icon;
+    ParentId = dto.ParentId;
+    ListView = dto.ListView;
+    AllowedContentTypes = dto.AllowedContentTypes;
+    CreateOrUpdate();
+  }
+
+  /// <summary>
+  /// Set only by the DTO constructor; without it every service call below is skipped or fails.
   /// </summary>
   public IMediaTypeService? MediaTypeService { get; }
   public bool IsContainer { get; set; }

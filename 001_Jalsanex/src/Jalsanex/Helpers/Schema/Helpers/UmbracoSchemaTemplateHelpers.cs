@@ -68,7 +68,7 @@ public static class UmbracoSchemaTemplateHelpers
             template = new Template(globalStateService.ShortStringHelper, name, alias);
             // The template body comes from Views/<alias>.cshtml under the content root. A missing
             // or unreadable file throws, is logged, and makes this return false.
-            template.Content = File.ReadAllText(Path.Combine(globalStateService.WebHostEnvironment.ContentRootPath, "Views", alias + ".cshtml"));
+            template.Content = System.IO.File.ReadAllText(Path.Combine(globalStateService.WebHostEnvironment.ContentRootPath, "Views", alias + ".cshtml"));
             globalStateService.TemplateService.CreateAsync(template, Constants.Security.SuperUserKey);
 
             return true;
