@@ -75,11 +75,10 @@ public sealed class StartupComposerHandler : INotificationHandler<UmbracoApplica
         Umbraco.Cms.Infrastructure.Migrations.MigrationPlan jalsanexTablesupgrades = new Jalsanex.Migrations.JalsanexTableMigrationPlan();
 
         // The Upgrader records the last applied plan state in the key-value store, so each start
-        // runs only the steps that are still pending.
+        // runs only the steps that are still pending. It is waited for, because the schema update
+        // below reads the table it creates.
         Umbraco.Cms.Infrastructure.Migrations.Upgrade.Upgrader verUpgrader = new Umbraco.Cms.Infrastructure.Migrations.Upgrade.Upgrader(jalsanexTablesupgrades);
-#pragma warning disable CS4014
-        verUpgrader.ExecuteAsync(_migrationPlanExecutor, _scopeProvider, _keyValueService);
-#pragma warning restore CS4014
+        verUpgrader.ExecuteAsync(_migrationPlanExecutor, _scopeProvider, _keyValueService).GetAwaiter().GetResult();
 
         // A failed schema update is only logged, and startup continues.
         if (!Jalsanex.Helpers.Schema.UmbracoSchema.CreateUpdateSchema(GlobalStateService, false))
