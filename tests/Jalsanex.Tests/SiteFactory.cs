@@ -5,7 +5,8 @@ namespace Jalsanex.Tests;
 
 /// <summary>
 /// Boots the real site (Program) on a fresh SQLite file in a temp folder. The content root is a
-/// copy of the site's appsettings.json, so the settings the site writes stay in the temp folder.
+/// copy of the site's appsettings.json, so the settings the site writes stay in the temp folder,
+/// and of its views, which the schema reads to create the templates.
 /// </summary>
 public sealed class SiteFactory : WebApplicationFactory<Program>
 {
@@ -17,6 +18,12 @@ public sealed class SiteFactory : WebApplicationFactory<Program>
     {
         Directory.CreateDirectory(ContentRoot);
         File.Copy(Path.Combine(ServerSource, "appsettings.json"), Path.Combine(ContentRoot, "appsettings.json"), true);
+        foreach (var view in Directory.GetFiles(Path.Combine(ServerSource, "Views"), "*.cshtml", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(ContentRoot, Path.GetRelativePath(ServerSource, view));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(view, target, true);
+        }
         builder.UseContentRoot(ContentRoot);
         builder.UseWebRoot(Path.Combine(ServerSource, "wwwroot"));
         builder.UseSetting("ConnectionStrings:umbracoDbDSN", $"Data Source={Path.Combine(ContentRoot, "Umbraco.sqlite.db")};Cache=Shared;Foreign Keys=True;Pooling=True");
