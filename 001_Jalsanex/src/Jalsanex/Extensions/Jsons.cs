@@ -483,7 +483,7 @@ public static class Jsons
     /// <param name="json">The JSON string to deserialize. Must represent a valid instance of type T.</param>
     /// <returns>An instance of type T deserialized from the specified JSON string, or the default value for type T if
     /// deserialization fails.</returns>
-    public static T? Deserialize<T>(string json)
+    public static T? Deserialize<T>(this string json)
     {
         try
         {
@@ -516,7 +516,7 @@ public static class Jsons
     /// <typeparam name="T">The type of the entity to serialize.</typeparam>
     /// <param name="entity">The entity instance to be serialized into JSON format.</param>
     /// <returns>A JSON string that represents the serialized form of the specified entity.</returns>
-    public static string Serialize<T>(T entity)
+    public static string Serialize<T>(this T entity)
     {
         // Null properties are omitted, so a round trip through Deserialize leaves those members at
         // their defaults.

@@ -58,6 +58,8 @@ public static class StartupHelpers
         #region Add State Service
 
         builder.Services.AddSingleton<GlobalStateService>();
+        // WebAppService reads the content tree when it is created, so each request gets its own.
+        builder.Services.AddScoped<WebAppService>();
 
         #endregion
 

@@ -133,6 +133,10 @@ namespace Jalsanex.Services
 
 		public bool IsPrivateApplication { get; set; } = false;
 
+		public string SfumatoDarkMode { get; }
+
+		public bool SfumatoUseAutoTheme { get; }
+
 		public string[] FontAwesomeClasses { get; }
 
 		public Dictionary<string, string> StaticFileMappings { get; }
@@ -262,12 +266,21 @@ namespace Jalsanex.Services
 			XmlSiteMapAlias = Configuration.GetValue<string?>("Jalsanex:DocumentTypes:XmlSiteMapAlias") ?? string.Empty;
 
 			FontAwesomeClasses = Configuration.GetSection("Jalsanex:StaticFiles:FontAwesomeClasses").Get<string[]>() ?? Array.Empty<string>();
-			StaticFileMappings = Configuration.GetSection("Jalsanex:StaticFiles:StaticFileMappings").Get<Dictionary<string, string>>() ?? new Dictionary<string, string>();
+			// The mappings are stored as EnsureAppSettings writes them: an array of one-key objects,
+			// e.g. [{".map": "application/json"}]. The first entry for an extension wins.
+			StaticFileMappings = new Dictionary<string, string>();
+			foreach (var mapping in (Configuration.GetSection("Jalsanex:StaticFiles:StaticFileMappings").Get<List<Dictionary<string, string>>>() ?? []).SelectMany(m => m))
+			{
+				StaticFileMappings.TryAdd(mapping.Key, mapping.Value);
+			}
 			// TryAdd keeps any ".map" mapping already in configuration and otherwise serves it as
 			// JSON.
 			StaticFileMappings.TryAdd(".map", "application/json");
 
 			IsPrivateApplication = Configuration.GetValue<bool?>("Jalsanex:Security:IsPrivateApplication") ?? false;
+
+			SfumatoDarkMode = Configuration.GetValue<string?>("Jalsanex:Sfumato:DarkMode") ?? string.Empty;
+			SfumatoUseAutoTheme = Configuration.GetValue<bool?>("Jalsanex:Sfumato:UseAutoTheme") ?? false;
 
 			// Only the flag for the current environment counts; "QA" must match the environment
 			// name, and any other environment gets false.

@@ -43,7 +43,7 @@ public sealed class WebAppService : EntityBase
         GlobalStateService = globalStateService;
 
         // Load Content
-        HomeNode = UmbracoContext.Content?.GetByRoute("/");
+        HomeNode = UmbracoContext.GetHomeNode(globalStateService);
 
         // Returning early leaves every settings node null, both cache durations at zero and both
         // environment flags false, so a site without a root page runs uncached and unminified.
@@ -52,7 +52,7 @@ public sealed class WebAppService : EntityBase
             return;
         }
 
-        SettingsNode = HomeNode.Children!.FirstOrDefault(c => c.ContentType.Alias.InvariantEquals("jalsanexSettings"));
+        SettingsNode = HomeNode.Children()!.FirstOrDefault(c => c.ContentType.Alias.InvariantEquals("jalsanexSettings"));
 
         // With no settings node, the node properties stay null and the lazy loaders below return
         // without setting their loaded flags, so Menus and ShortCodes stay empty and Organization
@@ -64,7 +64,7 @@ public sealed class WebAppService : EntityBase
 
         // If several children share an alias, the last one wins, because each match overwrites the
         // property.
-        foreach (IPublishedContent child in SettingsNode.Children!)
+        foreach (IPublishedContent child in SettingsNode.Children()!)
         {
             if (child.ContentType.Alias.InvariantEquals("jalsanexForms"))
             {
@@ -249,7 +249,7 @@ public sealed class WebAppService : EntityBase
 
         // Clearing first keeps a reload from mixing stale entries with new ones.
         _shortCodes.Clear();
-        foreach (IPublishedContent content in ShortCodesNode.Children!)
+        foreach (IPublishedContent content in ShortCodesNode.Children()!)
         {
             // TryAdd keeps the first child with a given name and silently drops later duplicates.
             // Matching on names is case-sensitive because the dictionary uses the default
@@ -274,7 +274,7 @@ public sealed class WebAppService : EntityBase
 
         // Clearing first keeps a reload from appending duplicate menus.
         _menus.Clear();
-        foreach (IPublishedContent content in MenusNode.Children!)
+        foreach (IPublishedContent content in MenusNode.Children()!)
         {
             // Menus keep the order of the content tree's children.
             _menus.Add(new Menu(content));
@@ -295,9 +295,9 @@ public sealed class WebAppService : EntityBase
             return;
         }
 
-        // The organization receives this service so that it can reach the shared services and
-        // nodes while it is built.
-        _organization = new Organization(OrganizationNode, this);
+        // The organization receives the Umbraco context and the global state service so that it
+        // can reach the shared services and nodes while it is built.
+        _organization = new Organization(OrganizationNode, UmbracoContext, GlobalStateService);
         OrganizationLoaded = true;
     }
 }
