@@ -201,6 +201,10 @@ public static class StartupHelpers
 
         File.WriteAllText(appSettingsPath, normalizedJson);
 
+        // Reloaded at once, so the services created after this (GlobalStateService) read the
+        // written defaults on this first start instead of after the file watcher's delay.
+        ((IConfigurationRoot)app.Configuration).Reload();
+
         #endregion
     }
 
