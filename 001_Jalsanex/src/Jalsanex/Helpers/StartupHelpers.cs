@@ -58,6 +58,8 @@ public static class StartupHelpers
         #region Add State Service
 
         builder.Services.AddSingleton<GlobalStateService>();
+        // WebAppService reads the content tree when it is created, so each request gets its own.
+        builder.Services.AddScoped<WebAppService>();
 
         #endregion
 
@@ -198,6 +200,10 @@ public static class StartupHelpers
         var normalizedJson = formattedJson.NormalizeIndentation(2, 4);
 
         File.WriteAllText(appSettingsPath, normalizedJson);
+
+        // Reloaded at once, so the services created after this (GlobalStateService) read the
+        // written defaults on this first start instead of after the file watcher's delay.
+        ((IConfigurationRoot)app.Configuration).Reload();
 
         #endregion
     }
