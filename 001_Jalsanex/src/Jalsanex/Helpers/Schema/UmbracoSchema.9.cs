@@ -18,8 +18,6 @@ public static partial class UmbracoSchema
         { Identifiers.Email[0], "{umbValue:title} / {umbValue:emailAddress}" },
         { Identifiers.FormSelectItem[0], "{umbValue:displayText}" },
         { Identifiers.FormCheckBoxField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
-        { Identifiers.FormFileUploadField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
-        { Identifiers.FormMemberNameField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
         { Identifiers.FormRadioField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
         { Identifiers.FormSelectField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
         { Identifiers.FormTextField[0], "{umbValue:fieldName} / Required: {umbValue:required}" },
