@@ -481,7 +481,7 @@ namespace Jalsanex.Helpers
             else
             {
                 // v13+ media picker value
-                var imgs = propertyValue.Deserialize<List<MediaPickerItemDto>>();
+                var imgs = Jsons.Deserialize<List<MediaPickerItemDto>>(propertyValue);
                 if (imgs == null || imgs.Count == 0)
                     return null;
 

@@ -108,8 +108,8 @@ public static partial class PageHelpers
 
     //Return the placeholder
     return await ValueTask.FromResult(new HtmlString(
-      page.GetInjectableCode("inheritedInjectedCode", codeId, globalStateService.WebHostEnvironment, globalStateService.HttpContextAccessor.HttpContext ?? new DefaultHttpContext(), true).WithShortCodes(context, globalStateService, allowAjaxBlocks: true) +
-      page.GetInjectableCode("isolatedInjectedCode", codeId, globalStateService.WebHostEnvironment, globalStateService.HttpContextAccessor.HttpContext ?? new DefaultHttpContext()).WithShortCodes(context, globalStateService, allowAjaxBlocks: true)
+      page.GetInjectableCode("inheritedInjectedCode", codeId, globalStateService.WebHostEnvironment, globalStateService.HttpContextAccessor.HttpContext ?? new DefaultHttpContext(), true).WithShortCodes(context, globalStateService, true) +
+      page.GetInjectableCode("isolatedInjectedCode", codeId, globalStateService.WebHostEnvironment, globalStateService.HttpContextAccessor.HttpContext ?? new DefaultHttpContext()).WithShortCodes(context, globalStateService, true)
     ));
   }
 
