@@ -319,7 +319,7 @@ public static class ImageHelpers
         // The script is normalized to end with "; ", so that the emptiness check below can strip
         // it back off. A script that is only whitespace or semicolons produces no onclick
         // attribute.
-        string clickScriptAttr = ShortCodeHelpers.ProcessShortCodes(imageSettings.ClickScript, webAppSettings, true)
+        string clickScriptAttr = imageSettings.ClickScript.WithShortCodes(webAppSettings.UmbracoContext, webAppSettings.GlobalStateService, true)
                 .Trim().TrimEnd(';') + "; ";
         clickScriptAttr = clickScriptAttr.ForAttribute();
         if (string.IsNullOrEmpty(clickScriptAttr.Trim().TrimEnd(';')))
@@ -365,13 +365,13 @@ public static class ImageHelpers
         {
             string linkTitle = string.Empty;
             if (!string.IsNullOrEmpty(imageSettings.LinkTitle))
-                linkTitle = ShortCodeHelpers.ProcessShortCodes(imageSettings.LinkTitle, webAppSettings, true).ForAttribute();
+                linkTitle = imageSettings.LinkTitle.WithShortCodes(webAppSettings.UmbracoContext, webAppSettings.GlobalStateService, true).ForAttribute();
             linkTag = $"<a href=\"{imageSettings.LinkUrl}\" raw-url=\"{imageSettings.LinkUrl}\" class=\"{imageSettings.LinkCssClass}\" title=\"{linkTitle}\" target=\"{imageSettings.LinkTarget}\"{clickScriptAttr}>";
             linkTagClose = "</a>";
         }
         string imageDescription = string.Empty;
         if (!string.IsNullOrEmpty(imageSettings.ImageDescription))
-            imageDescription = ShortCodeHelpers.ProcessShortCodes(imageSettings.ImageDescription, webAppSettings, true).ForAttribute();
+            imageDescription = imageSettings.ImageDescription.WithShortCodes(webAppSettings.UmbracoContext, webAppSettings.GlobalStateService, true).ForAttribute();
         // Limits are in rems with two decimals. A minimum of 0 or less, or a maximum of 9999 or
         // more, emits no rule. The pointer cursor is added only when the img itself carries the
         // click script.
