@@ -177,10 +177,10 @@ namespace Jalsanex.Controllers
                                 { "blog_lang", langs }
                             };
 
-                            rawContent = data.Where(d => d.Key != "api_key").ToDictionary(d => d.Key, d => d.Value).Serialize() ?? string.Empty;
+                            rawContent = data.Serialize() ?? string.Empty;
 
                             var content = new FormUrlEncodedContent(data);
-                            var akismetResponse = await globalStateService.HttpClient.PostAsync("https://rest.akismet.com/1.1/comment-check", content);
+                            var akismetResponse = await globalStateService.HttpClient.PostAsync(RestHelpers.AkismetUrl(configuration) + "/1.1/comment-check", content);
                             var result = await akismetResponse.Content.ReadAsStringAsync();
 
                             if (result.InvariantEquals("true"))
@@ -250,7 +250,7 @@ namespace Jalsanex.Controllers
                                     {
                                         Filename = m.Name,
                                         MediaId = m.Id,
-                                        MediaUdi = Udi.Create(Constants.UdiEntityType.Document, m.Key).ToString(),
+                                        MediaUdi = Udi.Create(Constants.UdiEntityType.Media, m.Key).ToString(),
                                         Size = m.Value<long>("umbracoBytes"),
                                         Url = m.Url(mode: UrlMode.Absolute),
                                     });
@@ -310,7 +310,8 @@ namespace Jalsanex.Controllers
                             fromAddress?.Split(','),
                             subject,
                             body,
-                            true);
+                            true,
+                            null);
 
                         await emailSender.SendAsync(message, "Form (" + form.Name + ")");
                     }

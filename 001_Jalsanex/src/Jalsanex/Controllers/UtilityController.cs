@@ -152,8 +152,8 @@ namespace Jalsanex.Controllers
                     _globalStateService.RuntimeCache.InsertCacheItem("utility~utility/clearcaches", () => "Clearing image caches...");
                     await Task.Delay(500);
                     // Deletes the on-disk image cache under umbraco/Data/TEMP/MediaCache, mapped
-                    // relative to the web host.
-                    Storage.DirectoryPurge(Storage.MapPath("umbraco/Data/TEMP/MediaCache", _globalStateService.WebHostEnvironment) ?? string.Empty);
+                    // under the content root.
+                    Storage.DirectoryPurge(Storage.MapPath("umbraco/Data/TEMP/MediaCache", _globalStateService.WebHostEnvironment, true) ?? string.Empty);
 
                     _globalStateService.RuntimeCache.InsertCacheItem("utility~utility/clearcaches", () => "Calculating form submission counts...");
                     await Task.Delay(1000);

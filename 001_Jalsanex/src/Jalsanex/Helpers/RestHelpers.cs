@@ -33,6 +33,14 @@ public static class RestHelpers
     }
     
     /// <summary>
+    /// Base address of the Akismet service: setting Jalsanex:Forms:AkismetUrl, by default the real one.
+    /// </summary>
+    public static string AkismetUrl(IConfiguration configuration)
+    {
+        return (configuration.GetValue<string>("Jalsanex:Forms:AkismetUrl") ?? "https://rest.akismet.com").TrimEnd('/');
+    }
+
+    /// <summary>
     /// Reads the request body as a string
     /// </summary>
     public static string ReadRequestBodyAsString(this HttpRequest request)

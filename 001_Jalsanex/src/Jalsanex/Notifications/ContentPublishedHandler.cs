@@ -50,7 +50,7 @@ namespace Jalsanex.Notifications {
                             // an empty value gives "{}", so nothing is posted.
                             var dic = Jsons.Deserialize<Dictionary<string, string>>($"{{{pc.SafeValue("rawContent", "")}}}");
                             if(dic is not null && dic.Count > 0) {
-                                var results = _globalState.HttpClient.PostAsync("https://rest.akismet.com/1.1/submit-spam", new System.Net.Http.FormUrlEncodedContent(dic)).GetAwaiter().GetResult();
+                                var results = _globalState.HttpClient.PostAsync(RestHelpers.AkismetUrl(_globalState.Configuration) + "/1.1/submit-spam", new System.Net.Http.FormUrlEncodedContent(dic)).GetAwaiter().GetResult();
                                 results.Content.ReadAsStringAsync().GetAwaiter().GetResult().InvariantEquals("true");
                             }
                         }

@@ -83,13 +83,13 @@ public sealed class ContentSavingHandler : INotificationHandler<ContentSavingNot
                                     var siteAccessKeysNode = JsonDocument.Parse(siteAccessKeys).RootElement;
                                     var siteAccessIterator = siteAccessKeysNode.GetProperty("contentData");
                                     // Keys are listed in alphabetical order.
-                                    var siteAccesses = siteAccessIterator.EnumerateArray().ToList().OrderBy(x => { return x.GetProperty("accessKey").GetString() ?? string.Empty; });
+                                    var siteAccesses = siteAccessIterator.EnumerateArray().ToList().OrderBy(x => { return BlockValue(x, "accessKey") ?? string.Empty; });
                                     foreach (var siteAccess in siteAccesses)
                                     {
-                                        var key = siteAccess.GetProperty("accessKey").GetString() ?? string.Empty;
+                                        var key = BlockValue(siteAccess, "accessKey") ?? string.Empty;
                                         // A null expiration date counts as 99 years from now, so
                                         // keys without one are always listed.
-                                        var expDate = DateTimeOffset.Parse(siteAccess.GetProperty("expirationDate").GetString() ?? DateTimeOffset.UtcNow.AddYears(99).ToString());
+                                        var expDate = DateTimeOffset.Parse(BlockValue(siteAccess, "expirationDate") ?? DateTimeOffset.UtcNow.AddYears(99).ToString());
                                         // Keys with an empty value or a past expiration date are
                                         // skipped.
                                         if (!string.IsNullOrEmpty(key) && expDate > DateTimeOffset.UtcNow)
@@ -121,5 +121,22 @@ public sealed class ContentSavingHandler : INotificationHandler<ContentSavingNot
             }
         }
 
+    }
+
+    /// <summary>
+    /// The value of a property of a stored block item: Umbraco keeps them as "values": [{ "alias", "value" }].
+    /// A date value stored as { "date": ... } gives its date.
+    /// </summary>
+    private static string? BlockValue(JsonElement block, string alias)
+    {
+        foreach (var value in block.GetProperty("values").EnumerateArray())
+        {
+            if (value.GetProperty("alias").GetString() == alias && value.TryGetProperty("value", out var v))
+            {
+                return v.ValueKind == JsonValueKind.Object && v.TryGetProperty("date", out var date) ? date.GetString() : v.ValueKind == JsonValueKind.String ? v.GetString() : null;
+            }
+        }
+
+        return null;
     }
 }

@@ -1,4 +1,5 @@
 using SixLabors.ImageSharp;
+using Jalsanex.Helpers;
 using Jalsanex.Models.Media;
 using Jalsanex.Services;
 using Umbraco.Cms.Core.Events;
@@ -78,7 +79,7 @@ public sealed class MediaSavingHandler : INotificationHandler<MediaSavingNotific
                     item.SetValue("darkModeAspectRatio", 0);
                     item.SetValue("darkModeSize", 0);
                     item.SetValue("darkModeType", string.Empty);
-                    var imageList = item.GetMediaDarkModeImageSrc();
+                    var imageList = item.GetMediaDarkModeImageSrc("darkModeImage", gss);
                     if (!string.IsNullOrEmpty(imageList))
                     {
                         // Opens the file of the darkModeImage property. It is not in a using
