@@ -330,12 +330,12 @@ public static class ImageHelpers
         // SVG files are served as they are, without width or quality parameters.
         if (safeSrc is not null && !safeSrc.InvariantEndsWith(".svg"))
         {
-            string imageQSParam = "?width=" + GetSafeImagePixelWidth(mediaWithCrops.Content.SafeValue<decimal>("aspectRatio", decimal.Zero, culture, segment, fallback), imageSettings.ImageWidthPixels).ToString() + "&quality=" + imageSettings.ImageQualityPct.ToString();
+            string imageQSParam = "?width=" + GetSafeImagePixelWidth(mediaWithCrops.Content.SafeValue<decimal>("aspectRatio", decimal.Zero), imageSettings.ImageWidthPixels).ToString() + "&quality=" + imageSettings.ImageQualityPct.ToString();
             // The dark width uses darkModeAspectRatio only when a dark image is set. Otherwise it
             // falls back to the light image's aspect ratio.
-            string imageQSParamDark = "?width=" + GetSafeImagePixelWidth((mediaWithCrops.Content.HasValue("darkModeImage", culture, segment, fallback) ? mediaWithCrops.Content.SafeValue<decimal>("darkModeAspectRatio", decimal.Zero, culture, segment, fallback) : mediaWithCrops.Content.SafeValue<decimal>("aspectRatio", decimal.Zero, culture, segment, fallback)), imageSettings.ImageWidthPixels).ToString() + "&quality=" + imageSettings.ImageQualityPct.ToString();
+            string imageQSParamDark = "?width=" + GetSafeImagePixelWidth((mediaWithCrops.Content.HasValue("darkModeImage", culture, segment, fallback) ? mediaWithCrops.Content.SafeValue<decimal>("darkModeAspectRatio", decimal.Zero) : mediaWithCrops.Content.SafeValue<decimal>("aspectRatio", decimal.Zero)), imageSettings.ImageWidthPixels).ToString() + "&quality=" + imageSettings.ImageQualityPct.ToString();
             safeSrc = mediaWithCrops.LocalCrops.Src + imageQSParam;
-            safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty, culture, segment, fallback) + imageQSParamDark;
+            safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty) + imageQSParamDark;
             if (!string.IsNullOrEmpty(imageSettings.MediaCropName))
             {
                 // A named crop replaces the width-based URL. Quality is added only when the crop
@@ -345,7 +345,7 @@ public static class ImageHelpers
                     safeSrc += "&quality=" + imageSettings.ImageQualityPct.ToString();
                 // The dark image takes the same query as the light crop, so both render at
                 // matching size.
-                safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty, culture, segment, fallback) + Jalsanex.Extensions.Strings.Right(safeSrc, "?");
+                safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty) + Jalsanex.Extensions.Strings.Right(safeSrc, "?");
             }
             // A dark URL that is empty, or that starts with '?', means there is no dark image.
             // Using the light URL then lets the identical-source check skip the theme styles.
@@ -355,7 +355,7 @@ public static class ImageHelpers
         else
         {
             safeSrc = mediaWithCrops.LocalCrops.Src;
-            safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty, culture, segment, fallback);
+            safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty);
             if (string.IsNullOrEmpty(safeSrcDark))
                 safeSrcDark = safeSrc;
         }
