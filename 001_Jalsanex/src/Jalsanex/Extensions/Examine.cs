@@ -108,6 +108,19 @@ public static class Examine
     }
 
     /// <summary>
+    /// QuickSearch starts from the same query, with its index, category and content types.
+    /// </summary>
+    public static IBooleanOperation StartExamineQuery(this QuickSearchOptions quickSearchOptions) =>
+        new SearchOptions
+        {
+            GlobalStateService = quickSearchOptions.WebAppSettings?.GlobalStateService,
+            IndexName = quickSearchOptions.IndexName,
+            Category = quickSearchOptions.Category,
+            ContentTypeAlias = quickSearchOptions.ContentTypeAlias,
+            ContentTypeAliases = [.. quickSearchOptions.ContentTypeAliases]
+        }.StartExamineQuery();
+
+    /// <summary>
     /// Equality is a range whose ends are both the value and both inclusive, e.g. 5 becomes [5, 5].
     /// </summary>
     public static IBooleanOperation IntEqual(this IQuery query, string fieldName, int value)

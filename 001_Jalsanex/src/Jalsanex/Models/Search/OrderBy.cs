@@ -12,7 +12,7 @@ public sealed class OrderBy
     {
         get
         {
-            string field = FieldName;
+            string fieldName = FieldName;
             // Unrecognised sort type names, including differently cased ones, fall back to string
             // sorting, so numbers would sort as text, for example "10" before "9".
             SortType sortType = SortType switch
@@ -24,7 +24,7 @@ public sealed class OrderBy
                 _ => global::Examine.Search.SortType.String
             };
             // A new field is built on each read and reflects the current FieldName and SortType.
-            return new SortableField(field, sortType);
+            return new SortableField(fieldName, sortType);
         }
     }
 }

@@ -283,8 +283,8 @@ namespace Jalsanex.Helpers.Schema.Helpers
 
             try
             {
-                // This editor alias is not mapped in GetPropertyEditorUiAlias, so this data type
-                // is saved with a null UI alias.
+                // GetPropertyEditorUiAlias maps this editor alias to the Sysafen UI registered in
+                // App_Plugins/Sysafen/umbraco-package.json.
                 IDataEditor? propertyEditor = dataTypeConfig.PropertyEditorCollection.First(x => x.Alias == "MakeRestCallPropertyEditor");
 
                 // These keys are read by the MakeRestCallPropertyEditor. Each value is stored
@@ -583,6 +583,8 @@ namespace Jalsanex.Helpers.Schema.Helpers
                 "Umbraco.UploadField" => "Umb.PropertyEditorUi.UploadField",
                 "Umbraco.EmailAddress" => "Umb.PropertyEditorUi.EmailAddress",
                 "Umbraco.MultiUrlPicker" => "Umb.PropertyEditorUi.MultiUrlPicker",
+                "MakeRestCallPropertyEditor" => "Sysafen.PropertyEditorUi.MakeRestCall",
+                "YouTubePropertyEditor" => "Sysafen.PropertyEditorUi.YouTube",
                 _ => null
             };
         }
