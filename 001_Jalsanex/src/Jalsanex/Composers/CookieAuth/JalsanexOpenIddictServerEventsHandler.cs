@@ -22,7 +22,7 @@ public sealed class JalsanexOpenIddictServerEventsHandler :
     {
         HttpContext? http = context.Transaction.GetHttpRequest()?.HttpContext;
 
-        if (http is not null && context.TokenType == TokenTypeHints.AccessToken)
+        if (http is not null && context.TokenType == TokenTypeIdentifiers.AccessToken)
         {
             _markerCookieService.SetMarker(http, true);
         }
