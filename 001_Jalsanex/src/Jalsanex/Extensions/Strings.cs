@@ -41,6 +41,16 @@ public static class Strings
     }
 
     /// <summary>
+    /// The text before the first occurrence of delimiter, or the whole string when it is not found.
+    /// </summary>
+    public static string Left(this string value, string delimiter)
+    {
+        var index = value.IndexOf(delimiter, StringComparison.Ordinal);
+
+        return index < 0 ? value : value[..index];
+    }
+
+    /// <summary>
     /// The text after the last occurrence of delimiter, or null when the delimiter is not found.
     /// </summary>
     public static string? Right(this string value, string delimiter)

@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Jalsanex.Core.Halide;
+using Jalsanex.Extensions;
 using Umbraco.Cms.Core;
 
 namespace Jalsanex.Core.Helpers

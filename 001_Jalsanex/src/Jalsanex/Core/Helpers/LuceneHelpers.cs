@@ -1,4 +1,5 @@
 using Jalsanex.Core.Halide;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Helpers
 {

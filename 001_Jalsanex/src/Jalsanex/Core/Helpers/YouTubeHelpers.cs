@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using System.Web;
 using Jalsanex.Core.Halide;
+using Jalsanex.Extensions;
 
 
 namespace Jalsanex.Core.Helpers;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text.Json;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Halide
     {

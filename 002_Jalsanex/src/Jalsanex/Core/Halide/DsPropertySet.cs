@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Jalsanex.Core.Json;
+using Jalsanex.Extensions;
 
 namespace Jalsanex.Core.Halide
 {
