@@ -258,6 +258,9 @@ public static class StartupHelpers
                 // The content query is resolved inside a per-request scope, which is disposed when
                 // this branch ends.
                 using var scope = globalStateService.ServiceProvider.CreateScope();
+                // Umbraco's own middleware gives file requests such as robots.txt no Umbraco
+                // context, and the absolute URLs below need one.
+                using var umbracoContextReference = globalStateService.UmbracoContextFactory.EnsureUmbracoContext();
                 var publishedContentQuery = scope.ServiceProvider.GetRequiredService<IPublishedContentQuery>();
 
                 var absoluteUrl = $"{context.Request.Scheme}://{context.Request.Host}{context.Request.Path.ToString().TrimEnd("robots.txt")}";
