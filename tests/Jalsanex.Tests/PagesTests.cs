@@ -90,6 +90,34 @@ public class PagesTests(SiteFactory site)
     }
 
     [Theory]
+    [InlineData(false, null, true)]
+    [InlineData(true, null, false)]
+    [InlineData(true, "all", true)]
+    [InlineData(true, "required", false)]
+    public async Task InjectedCodeNeedsConsentWhenItAsksForIt(bool requiresAgreement, string? consent, bool shown)
+    {
+        var home = Home;
+        Publish(home, ("isolatedInjectedCode", BlockList(Identifiers.InjectableCode[0], new()
+        {
+            ["blockName"] = "Tag", ["location"] = "Before </head>", ["environment"] = "All",
+            ["requiresVisitorAgreement"] = requiresAgreement, ["code"] = "<meta name=\"injected\" content=\"{{year}}\" />"
+        })));
+        try
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "/");
+            if (consent is not null) request.Headers.Add("Cookie", "cookie-consent=" + consent);
+            var html = await (await site.CreateClient().SendAsync(request)).Content.ReadAsStringAsync();
+            var head = html[..html.IndexOf("</head>")];
+
+            Assert.Equal(shown, head.Contains($"<meta name=\"injected\" content=\"{DateTime.Now.Year}\" />"));
+        }
+        finally
+        {
+            Publish(home, ("isolatedInjectedCode", null));
+        }
+    }
+
+    [Theory]
     [InlineData("all")]
     [InlineData("required")]
     public async Task CookieBannerIsGoneOnceTheVisitorHasChosen(string consent)
