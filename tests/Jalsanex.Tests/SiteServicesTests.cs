@@ -1,11 +1,107 @@
+using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Jalsanex.Extensions;
+using Jalsanex.Helpers;
+using Jalsanex.Services;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Jalsanex.Tests;
 
-public class SiteServicesTests
+[Collection(SiteCollection.Name)]
+public class SiteServicesTests(SiteFactory site)
 {
+    [Fact]
+    public async Task FirstStartWritesTheJalsanexDefaultsAndTheServiceReadsThem()
+    {
+        await site.CreateClient().GetAsync("/robots.txt");
+
+        var jalsanex = JsonNode.Parse(File.ReadAllText(Path.Combine(site.ContentRoot, "appsettings.json")))!["Jalsanex"]!;
+        Assert.Equal("XmlSiteMap", (string?)jalsanex["DocumentTypes"]!["XmlSiteMapAlias"]);
+        Assert.False(string.IsNullOrEmpty((string?)jalsanex["Security"]!["Secret128BytesBase64"]));
+
+        // What the first start wrote is what the service runs with, without a second start.
+        var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
+        Assert.Equal("XmlSiteMap", globalStateService.XmlSiteMapAlias);
+        Assert.Equal("application/json", globalStateService.StaticFileMappings[".map"]);
+    }
+
+    [Fact]
+    public async Task EnsureAppSettingsLeavesACompleteFileUntouched()
+    {
+        await site.CreateClient().GetAsync("/robots.txt");
+        var folder = Path.Combine(site.ContentRoot, "second-start");
+        Directory.CreateDirectory(folder);
+        var path = Path.Combine(folder, "appsettings.json");
+        File.Copy(Path.Combine(site.ContentRoot, "appsettings.json"), path, true);
+        var written = File.GetLastWriteTimeUtc(path);
+        var text = File.ReadAllText(path);
+
+        await using var app = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = folder }).Build();
+        app.EnsureAppSettings();
+
+        Assert.Equal(text, File.ReadAllText(path));
+        Assert.Equal(written, File.GetLastWriteTimeUtc(path));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task RobotsTxtAnswersTheRulesAndNoSitemapForAPrivateSite(bool isPrivate)
+    {
+        var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
+        globalStateService.IsPrivateApplication = isPrivate;
+        try
+        {
+            var response = await site.CreateClient().GetAsync("/robots.txt");
+            var body = await response.Content.ReadAsStringAsync();
+
+            Assert.Equal("text/plain", response.Content.Headers.ContentType?.MediaType);
+            Assert.Contains("User-agent: *", body);
+            Assert.Contains("Disallow: /umbraco/", body);
+            Assert.Equal(!isPrivate, body.Contains("Sitemap: http://localhost/"));
+        }
+        finally
+        {
+            globalStateService.IsPrivateApplication = false;
+        }
+    }
+
+    [Theory]
+    [InlineData("/old-page")]
+    [InlineData("/Old-Page/?utm=1")]
+    public async Task RoutingMiddlewareAppliesAPathRedirectFromTheSettings(string path)
+    {
+        var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
+        var settingsType = globalStateService.ContentTypeService.Get(Identifiers.Settings.Alias)!;
+        var settings = globalStateService.ContentService.GetPagedOfType(settingsType.Id, 0, 1, out _, null).Single();
+        var blockKey = Guid.NewGuid();
+        settings.SetValue("pathRedirects", JsonSerializer.Serialize(new
+        {
+            layout = new Dictionary<string, object> { ["Umbraco.BlockList"] = new[] { new { contentKey = blockKey } } },
+            contentData = new[]
+            {
+                new
+                {
+                    contentTypeKey = Identifiers.PathRedirect.NodeKey,
+                    key = blockKey,
+                    values = new[] { new { alias = "source", value = "/old-page/" }, new { alias = "destination", value = "new-page" }, new { alias = "code", value = "301" } }
+                }
+            },
+            settingsData = Array.Empty<object>(),
+            expose = new[] { new { contentKey = blockKey, culture = (string?)null, segment = (string?)null } }
+        }));
+        globalStateService.ContentService.Save(settings);
+        globalStateService.ContentService.Publish(settings, ["*"]);
+
+        var response = await site.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false }).GetAsync(path);
+
+        Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
+        Assert.Equal("/new-page/", response.Headers.Location?.OriginalString);
+    }
+
     [Theory]
     [InlineData("$.site.name", "Jalsanex")]
     [InlineData("$['site']['name']", "Jalsanex")]
