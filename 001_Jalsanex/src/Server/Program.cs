@@ -1,3 +1,5 @@
+using Jalsanex.Helpers;
+
 var builder = WebApplication.CreateBuilder(args);
 
 builder.CreateUmbracoBuilder()
@@ -5,11 +7,28 @@ builder.CreateUmbracoBuilder()
     .AddWebsite()
     .AddDeliveryApi()
     .AddComposers()
+    .AddJalsanex()
     .Build();
+
+// The mail pickup folder in appsettings is relative to the content root; Umbraco's sender writes
+// there as it stands, so it is made absolute and created.
+builder.Services.PostConfigure<Umbraco.Cms.Core.Configuration.Models.GlobalSettings>(settings =>
+{
+    if (!string.IsNullOrEmpty(settings.Smtp?.PickupDirectoryLocation))
+    {
+        settings.Smtp.PickupDirectoryLocation = Path.Combine(builder.Environment.ContentRootPath, settings.Smtp.PickupDirectoryLocation);
+        Directory.CreateDirectory(settings.Smtp.PickupDirectoryLocation);
+    }
+});
 
 var app = builder.Build();
 
 await app.BootUmbracoAsync();
+
+// Forwarded headers, appsettings defaults, static files, robots.txt and the Jalsanex endpoints
+// come before Umbraco's pipeline; the domain and path redirects run before Umbraco routes a page.
+app.UseJalsanex();
+app.UseJalsanexRouting();
 
 app.UseUmbraco()
     .WithMiddleware(u =>

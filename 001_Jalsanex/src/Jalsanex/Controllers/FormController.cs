@@ -272,7 +272,7 @@ namespace Jalsanex.Controllers
                         sb.SetValue("rawContent", rawContent.Trim().Trim('{').Trim('}'));
                         if (uploadedMedia.Any())
                         {
-                            sb.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)), culture);
+                            sb.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
                         }
 
                         globalStateService.ContentService.Save(sb);
