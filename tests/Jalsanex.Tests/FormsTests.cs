@@ -65,6 +65,46 @@ public class FormsTests(SiteFactory site)
     }
 
     [Fact]
+    public async Task JunkFilterAsksAkismetAndFlaggedSpamIsReportedWithTheStoredKey()
+    {
+        // The Akismet stand-in answers on the test site itself; the site's client is pointed at it.
+        var formsNode = ContentService.GetRootContent().SelectMany(r => ContentService.GetPagedDescendants(r.Id, 0, 1000, out _)).First(c => c.ContentType.Alias == "jalsanexForms");
+        formsNode.SetValue("akismetAPIKey", "test-key");
+        ContentService.Save(formsNode);
+        ContentService.Publish(formsNode, ["*"]);
+        var configuration = site.Services.GetRequiredService<IConfiguration>();
+        var globalStateService = site.Services.GetRequiredService<Jalsanex.Services.GlobalStateService>();
+        var httpClient = globalStateService.HttpClient;
+        configuration["Jalsanex:Forms:AkismetUrl"] = "http://localhost/akismet-stand-in";
+        globalStateService.HttpClient = site.CreateClient();
+        try
+        {
+            var (form, fields) = CreateForm("Junk " + Guid.NewGuid().ToString("N")[..6], filterJunk: true);
+
+            await Submit(form, fields, "akismet-guaranteed-spam", "Buy now");
+            Assert.Empty(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+
+            var author = "Bob " + Guid.NewGuid().ToString("N")[..6];
+            await Submit(form, fields, author, "Hello");
+            var submission = Assert.Single(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+            Assert.Contains("\"api_key\":\"test-key\"", submission.GetValue<string>("rawContent"));
+
+            // Flagged as spam: the publish reports it, and Akismet then knows the author.
+            submission.SetValue("flagSpam", true);
+            ContentService.Save(submission);
+            ContentService.Publish(submission, ["*"]);
+            await Submit(form, fields, author, "Hello again");
+
+            Assert.Single(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+        }
+        finally
+        {
+            globalStateService.HttpClient = httpClient;
+            configuration["Jalsanex:Forms:AkismetUrl"] = null;
+        }
+    }
+
+    [Fact]
     public async Task UploadThenProgressThenRemove()
     {
         var (form, fields) = CreateForm("Upload " + Guid.NewGuid().ToString("N")[..6]);
@@ -126,7 +166,7 @@ public class FormsTests(SiteFactory site)
     /// A form under the installed forms node: a required name, a message and a file upload field,
     /// with the honeypot on and an e-mail recipient.
     /// </summary>
-    private (IContent Form, Dictionary<string, Guid> Fields) CreateForm(string name)
+    private (IContent Form, Dictionary<string, Guid> Fields) CreateForm(string name, bool filterJunk = false)
     {
         var types = site.Services.GetRequiredService<IContentTypeService>();
         var formsNode = ContentService.GetRootContent().SelectMany(r => ContentService.GetPagedDescendants(r.Id, 0, 1000, out _))
@@ -143,7 +183,7 @@ public class FormsTests(SiteFactory site)
         {
             ["layout"] = new JsonObject { ["Umbraco.BlockList"] = new JsonArray(fields.Values.Select(k => (JsonNode)new JsonObject { ["contentKey"] = k }).ToArray()) },
             ["contentData"] = new JsonArray(
-                Block("name", "jalsanexFormTextField", ("required", true), ("requiredMessage", "Name please"), ("useForSubmissionName", true)),
+                Block("name", "jalsanexFormTextField", ("required", true), ("requiredMessage", "Name please"), ("useForSubmissionName", true), ("dataType", "[\"Full Name\"]")),
                 Block("message", "jalsanexFormTextField", ("dataType", "[\"Message\"]")),
                 Block("attachments", "jalsanexFormFileUploadField")),
             ["settingsData"] = new JsonArray(),
@@ -156,6 +196,7 @@ public class FormsTests(SiteFactory site)
         form.SetValue("emailRecipients", "office@example.com", "en-US");
         form.SetValue("includeHoneypot", true);
         form.SetValue("saveSubmissions", true);
+        form.SetValue("filterJunk", filterJunk);
         ContentService.Save(form);
         ContentService.Publish(form, ["*"]);
         return (form, fields);
