@@ -1,4 +1,15 @@
+using System.Globalization;
 using System.Net.Http.Headers;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.ViewEngines;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
+using Microsoft.AspNetCore.Routing;
+using Umbraco.Cms.Core.Web;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -38,6 +49,48 @@ public class FormsTests(SiteFactory site)
         ContentService.MoveToRecycleBin(submission);
 
         Assert.Equal(0, ContentService.GetById(form.Id)!.GetValue<int>("submissionCount"));
+    }
+
+    [Fact]
+    public async Task FormViewRendersWhatSubmitFormAccepts()
+    {
+        var (form, fields) = CreateForm("View " + Guid.NewGuid().ToString("N")[..6]);
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        using var scope = site.Services.CreateScope();
+        using var umbracoContext = scope.ServiceProvider.GetRequiredService<IUmbracoContextFactory>().EnsureUmbracoContext();
+        var model = new Jalsanex.Models.JalsanexFormModel
+        {
+            GlobalStateService = scope.ServiceProvider.GetRequiredService<Jalsanex.Services.GlobalStateService>(),
+            UmbracoContext = umbracoContext.UmbracoContext,
+            Form = umbracoContext.UmbracoContext.Content!.GetById(form.Key)!,
+        };
+
+        var httpContext = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
+        var writer = new StringWriter();
+        var viewContext = new ViewContext(new ActionContext(httpContext, new RouteData(), new ActionDescriptor()), new FakeView(),
+            new ViewDataDictionary(new EmptyModelMetadataProvider(), new ModelStateDictionary()), new TempDataDictionary(httpContext, new SessionStateTempDataProvider(null!)), writer, new HtmlHelperOptions());
+        var helper = scope.ServiceProvider.GetRequiredService<IViewComponentHelper>();
+        ((IViewContextAware)helper).Contextualize(viewContext);
+        (await helper.InvokeAsync("JalsanexForm", model)).WriteTo(writer, System.Text.Encodings.Web.HtmlEncoder.Default);
+        var html = writer.ToString();
+
+        Assert.Contains("name=\"hp_contact\"", html);
+        Assert.Contains("name=\"formculture\" value=\"en-US\"", html);
+        Assert.Contains($"name=\"name\" data-field-id=\"{fields["name"]}\"", html);
+        Assert.Contains($"data-upload-for=\"attachments\" data-field-id=\"{fields["attachments"]}\"", html);
+        var authCode = System.Net.WebUtility.HtmlDecode(Regex.Match(html, "name=\"formauthcode\" value=\"([^\"]+)\"").Groups[1].Value);
+
+        var body = await Submit(form, fields, "Ann", "From the view", authCode: authCode);
+
+        Assert.Equal("OK", body["details"]!.GetValue<string>());
+        Assert.Single(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+    }
+
+    private sealed class FakeView : IView
+    {
+        public string Path => string.Empty;
+
+        public Task RenderAsync(ViewContext context) => Task.CompletedTask;
     }
 
     [Theory]
