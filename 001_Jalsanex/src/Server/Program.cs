@@ -10,6 +10,17 @@ builder.CreateUmbracoBuilder()
     .AddJalsanex()
     .Build();
 
+// The mail pickup folder in appsettings is relative to the content root; Umbraco's sender writes
+// there as it stands, so it is made absolute and created.
+builder.Services.PostConfigure<Umbraco.Cms.Core.Configuration.Models.GlobalSettings>(settings =>
+{
+    if (!string.IsNullOrEmpty(settings.Smtp?.PickupDirectoryLocation))
+    {
+        settings.Smtp.PickupDirectoryLocation = Path.Combine(builder.Environment.ContentRootPath, settings.Smtp.PickupDirectoryLocation);
+        Directory.CreateDirectory(settings.Smtp.PickupDirectoryLocation);
+    }
+});
+
 var app = builder.Build();
 
 await app.BootUmbracoAsync();
