@@ -32,7 +32,7 @@ public class SearchTests(SiteFactory site)
         for (var i = 0; ; i++)
         {
             var indexed = searcher.CreateQuery("content").Field("pathPhrase", home.Id.ToString()).Execute(new Examine.Search.QueryOptions(0, 500));
-            if (indexed.TotalItemCount > children.Count || i == 240)
+            if (children.Append(home).All(p => indexed.Any(r => r.Id == p.Id.ToString())) || i == 240)
             {
                 return (home, children, indexed);
             }
