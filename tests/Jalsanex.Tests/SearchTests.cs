@@ -87,9 +87,10 @@ public class SearchTests(SiteFactory site)
         var results = new QuickSearch(Options(web, children)).GetResults();
         Assert.All(children, c => Assert.Contains(results, r => r.PubContent!.Id == c.Id));
 
-        // No filter at all: the start query is a range over __Id, which Umbraco's index has as no
-        // numeric field, so Examine refuses it.
-        Assert.Throws<InvalidOperationException>(() => new QuickSearch(new QuickSearchOptions { WebAppSettings = web }).GetResults());
+        // No filter at all: every indexed page.
+        results = new QuickSearch(new QuickSearchOptions { WebAppSettings = web }).GetResults();
+        Assert.Contains(results, r => r.PubContent!.Id == home.Id);
+        Assert.All(children, c => Assert.Contains(results, r => r.PubContent!.Id == c.Id));
 
         // Without WebAppSettings nothing is searched.
         Assert.Empty(new QuickSearch(new QuickSearchOptions()).GetResults());

@@ -83,11 +83,11 @@ public static class Examine
             }
         }
 
-        // When no filter is set, every document with an __Id from 0 up matches, so a usable query
+        // When no filter is set, every document with a level from 0 up matches, so a usable query
         // is still returned.
         if (query is null)
         {
-            query = innerQuery.RangeQuery<int>(["__Id"], 0, int.MaxValue, true, true);
+            query = innerQuery.RangeQuery<int>(["level"], 0, int.MaxValue, true, true);
         }
 
         if (searchOptions.OrderBy is null)
