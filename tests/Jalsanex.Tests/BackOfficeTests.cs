@@ -126,7 +126,9 @@ public class BackOfficeTests(SiteFactory site)
 
         var dataType = (await site.Services.GetRequiredService<IDataTypeService>().GetByEditorAliasAsync("MakeRestCallPropertyEditor")).Single();
         var ui = extensions.Single(e => e.GetProperty("alias").GetString() == dataType.EditorUiAlias);
-        Assert.StartsWith("/umbraco/api/utility/clearcaches", (string)dataType.ConfigurationData["restUrl"]);
+        var restUrl = (string)dataType.ConfigurationData["restUrl"];
+        Assert.StartsWith("/umbraco/api/utility/clearcaches", restUrl);
+        Assert.DoesNotContain("Invalid key", await site.CreateClient().GetStringAsync(restUrl));
 
         var script = await site.CreateClient().GetAsync(ui.GetProperty("element").GetString());
         Assert.Equal(HttpStatusCode.OK, script.StatusCode);

@@ -19,8 +19,8 @@ public static class UmbracoSchemaMakeRestCall
             {
                 Key = Identifiers.MakeRestCallClearCaches[0],
                 EditorName = Identifiers.MakeRestCallClearCaches.Name,
-                RestUrl = "/umbraco/api/utility/clearcaches/?key=YOUR_API_KEY",
-                StatusRestUrl = "/umbraco/api/utility/status/?endpoint=clearcaches&key=YOUR_API_KEY",
+                RestUrl = "/umbraco/api/utility/clearcaches/?key=YOUR_UTILITY_API_KEY",
+                StatusRestUrl = "/umbraco/api/utility/status/?endpoint=clearcaches&key=YOUR_UTILITY_API_KEY",
                 AbortRestUrl = "",
                 ButtonText = "Clear Caches",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
