@@ -345,7 +345,7 @@ public static class ImageHelpers
                     safeSrc += "&quality=" + imageSettings.ImageQualityPct.ToString();
                 // The dark image takes the same query as the light crop, so both render at
                 // matching size.
-                safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty) + Jalsanex.Extensions.Strings.Right(safeSrc, "?");
+                safeSrcDark = mediaWithCrops.Content.SafeMediaPickerItemUrl("darkModeImage", 0, 0, string.Empty) + safeSrc.QueryString();
             }
             // A dark URL that is empty, or that starts with '?', means there is no dark image.
             // Using the light URL then lets the identical-source check skip the theme styles.
