@@ -77,22 +77,7 @@ public class SiteServicesTests(SiteFactory site)
         var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
         var settingsType = globalStateService.ContentTypeService.Get(Identifiers.Settings.Alias)!;
         var settings = globalStateService.ContentService.GetPagedOfType(settingsType.Id, 0, 1, out _, null).Single();
-        var blockKey = Guid.NewGuid();
-        settings.SetValue("pathRedirects", JsonSerializer.Serialize(new
-        {
-            layout = new Dictionary<string, object> { ["Umbraco.BlockList"] = new[] { new { contentKey = blockKey } } },
-            contentData = new[]
-            {
-                new
-                {
-                    contentTypeKey = Identifiers.PathRedirect.NodeKey,
-                    key = blockKey,
-                    values = new[] { new { alias = "source", value = "/old-page/" }, new { alias = "destination", value = "new-page" }, new { alias = "code", value = "301" } }
-                }
-            },
-            settingsData = Array.Empty<object>(),
-            expose = new[] { new { contentKey = blockKey, culture = (string?)null, segment = (string?)null } }
-        }));
+        settings.SetValue("pathRedirects", RedirectBlock(Identifiers.PathRedirect.NodeKey, "/old-page/", "new-page", "301"));
         globalStateService.ContentService.Save(settings);
         globalStateService.ContentService.Publish(settings, ["*"]);
 
@@ -100,6 +85,46 @@ public class SiteServicesTests(SiteFactory site)
 
         Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
         Assert.Equal("/new-page/", response.Headers.Location?.OriginalString);
+    }
+
+    [Theory]
+    [InlineData("301", HttpStatusCode.MovedPermanently)]
+    [InlineData("302", HttpStatusCode.Redirect)]
+    public async Task RoutingMiddlewareAppliesADomainRedirectFromTheInstalledPlatformSettings(string code, HttpStatusCode expected)
+    {
+        // The Platform Settings node the install created (at the root of the content tree).
+        var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
+        var platformSettings = globalStateService.ContentService.GetRootContent().Single(c => c.ContentType.Alias == Identifiers.PlatformSettings.Alias);
+        platformSettings.SetValue("domainRedirects", RedirectBlock(Identifiers.DomainRedirect.NodeKey, "old.jalsanex.test", "new.jalsanex.test", code));
+        globalStateService.ContentService.Save(platformSettings);
+        globalStateService.ContentService.Publish(platformSettings, ["*"]);
+
+        var request = new HttpRequestMessage(HttpMethod.Get, "/about-us/");
+        request.Headers.Host = "old.jalsanex.test";
+        var response = await site.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false }).SendAsync(request);
+
+        Assert.Equal(expected, response.StatusCode);
+        Assert.Equal("http://new.jalsanex.test/about-us/", response.Headers.Location?.OriginalString);
+    }
+
+    private static string RedirectBlock(Guid contentTypeKey, string source, string destination, string code)
+    {
+        var blockKey = Guid.NewGuid();
+        return JsonSerializer.Serialize(new
+        {
+            layout = new Dictionary<string, object> { ["Umbraco.BlockList"] = new[] { new { contentKey = blockKey } } },
+            contentData = new[]
+            {
+                new
+                {
+                    contentTypeKey,
+                    key = blockKey,
+                    values = new[] { new { alias = "source", value = source }, new { alias = "destination", value = destination }, new { alias = "code", value = code } }
+                }
+            },
+            settingsData = Array.Empty<object>(),
+            expose = new[] { new { contentKey = blockKey, culture = (string?)null, segment = (string?)null } }
+        });
     }
 
     [Theory]

@@ -113,16 +113,12 @@ public static class WebAppHelper
     /// </summary>
     public static IPublishedContent? GetPlatformSettingsNode(this IUmbracoContext context, GlobalStateService globalStateService)
     {
-        // Unlike the other lookups, this searches every descendant of the first root node rather
-        // than the children of the settings node.
+        // Unlike the other lookups, this searches the root nodes, where the install creates the
+        // platform settings, rather than the children of the settings node.
         if (globalStateService.PublishedContentQueryAccessor.TryGetValue(out var publishedContentQuery))
         {
-            // First throws when no root content exists, so an empty content tree raises an
-            // exception instead of returning null.
             return publishedContentQuery
                 .ContentAtRoot()
-                .First()
-                .Descendants()
                 .FirstOrDefault(x => x.IsDocumentType("jalsanexPlatformSettings"));
         }
 
