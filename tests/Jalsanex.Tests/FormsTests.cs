@@ -84,6 +84,12 @@ public class FormsTests(SiteFactory site)
 
         Assert.Equal("OK", body["details"]!.GetValue<string>());
         Assert.Single(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+
+        // Without a form (an empty form picker) the view renders nothing.
+        model.Form = null!;
+        var empty = new StringWriter();
+        (await helper.InvokeAsync("JalsanexForm", model)).WriteTo(empty, System.Text.Encodings.Web.HtmlEncoder.Default);
+        Assert.Equal(string.Empty, empty.ToString().Trim());
     }
 
     private sealed class FakeView : IView
@@ -118,7 +124,7 @@ public class FormsTests(SiteFactory site)
     }
 
     [Fact]
-    public async Task JunkFilterAsksAkismetAndFlaggedSpamIsReportedWithTheStoredKey()
+    public async Task JunkFilterAsksAkismetAndFlaggedSpamIsReportedWithTheFormsNodeKey()
     {
         // The Akismet stand-in answers on the test site itself; the site's client is pointed at it.
         var formsNode = ContentService.GetRootContent().SelectMany(r => ContentService.GetPagedDescendants(r.Id, 0, 1000, out _)).First(c => c.ContentType.Alias == "jalsanexForms");
@@ -140,9 +146,10 @@ public class FormsTests(SiteFactory site)
             var author = "Bob " + Guid.NewGuid().ToString("N")[..6];
             await Submit(form, fields, author, "Hello");
             var submission = Assert.Single(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
-            Assert.Contains("\"api_key\":\"test-key\"", submission.GetValue<string>("rawContent"));
+            Assert.DoesNotContain("api_key", submission.GetValue<string>("rawContent"));
 
-            // Flagged as spam: the publish reports it, and Akismet then knows the author.
+            // Flagged as spam: the publish reports it with the forms node's key, and Akismet then
+            // knows the author.
             submission.SetValue("flagSpam", true);
             ContentService.Save(submission);
             ContentService.Publish(submission, ["*"]);

@@ -177,7 +177,7 @@ namespace Jalsanex.Controllers
                                 { "blog_lang", langs }
                             };
 
-                            rawContent = data.Serialize() ?? string.Empty;
+                            rawContent = data.Where(d => d.Key != "api_key").ToDictionary(d => d.Key, d => d.Value).Serialize() ?? string.Empty;
 
                             var content = new FormUrlEncodedContent(data);
                             var akismetResponse = await globalStateService.HttpClient.PostAsync(RestHelpers.AkismetUrl(configuration) + "/1.1/comment-check", content);

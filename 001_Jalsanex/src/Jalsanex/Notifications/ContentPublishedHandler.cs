@@ -12,6 +12,7 @@ using Jalsanex.Helpers;
 using Jalsanex.Services;
 using Umbraco.Cms.Core;
 using Umbraco.Cms.Core.Events;
+using Umbraco.Cms.Core.Models.PublishedContent;
 using Umbraco.Cms.Core.Notifications;
 using Umbraco.Extensions;
 
@@ -47,9 +48,12 @@ namespace Jalsanex.Notifications {
                         }
                         if (pc.IsTrue("flagSpam")) {
                             // The stored raw content is wrapped in braces to make one JSON object;
-                            // an empty value gives "{}", so nothing is posted.
+                            // an empty value gives "{}", so nothing is posted. The key is not stored
+                            // with it, so it is read from the forms node as the form submit reads it.
                             var dic = Jsons.Deserialize<Dictionary<string, string>>($"{{{pc.SafeValue("rawContent", "")}}}");
                             if(dic is not null && dic.Count > 0) {
+                                using var contextRef = _globalState.UmbracoContextFactory.EnsureUmbracoContext();
+                                dic["api_key"] = WebAppHelper.GetFormsNode(contextRef.UmbracoContext, _globalState)?.Value<string>("AkismetApikey", fallback: Fallback.ToDefaultValue) ?? "";
                                 var results = _globalState.HttpClient.PostAsync(RestHelpers.AkismetUrl(_globalState.Configuration) + "/1.1/submit-spam", new System.Net.Http.FormUrlEncodedContent(dic)).GetAwaiter().GetResult();
                                 results.Content.ReadAsStringAsync().GetAwaiter().GetResult().InvariantEquals("true");
                             }
