@@ -4,14 +4,14 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using Jalsanex.Composers.CookieAuth;
+using Jalsanex.Controllers;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Options;
 using OpenIddict.Abstractions;
 using OtpNet;
 using SkiaSharp;
-using Swashbuckle.AspNetCore.SwaggerGen;
 using Umbraco.Cms.Core.Manifest;
 using Umbraco.Cms.Core.Services;
 using ZXing;
@@ -136,10 +136,25 @@ public class BackOfficeTests(SiteFactory site)
     }
 
     [Fact]
-    public void SwaggerOptionsDefineTheJalsanexDocument()
+    public async Task TheJalsanexDocumentListsACallersActionAndTheUiListsIt()
     {
-        var options = site.Services.GetRequiredService<IOptions<SwaggerGenOptions>>().Value;
+        var client = site.CreateClient();
+        var document = await client.GetFromJsonAsync<JsonElement>("/umbraco/openapi/jalsanex.json");
 
-        Assert.Equal("Jalsanex Management Api", options.SwaggerGeneratorOptions.SwaggerDocs["jalsanex"].Title);
+        Assert.Equal("Jalsanex Management Api", document.GetProperty("info").GetProperty("title").GetString());
+        var path = Assert.Single(document.GetProperty("paths").EnumerateObject());
+        Assert.Equal("/umbraco/jalsanex/api/v1/jalsanex/hello", path.Name);
+        Assert.Equal(nameof(CallersJalsanexController.SayHello), path.Value.GetProperty("get").GetProperty("operationId").GetString());
+        Assert.Contains("{\"url\":\"/umbraco/openapi/jalsanex.json\",\"name\":\"Jalsanex Management Api\"}", await client.GetStringAsync("/umbraco/openapi/index.js"));
     }
+}
+
+/// <summary>
+/// A caller's controller: deriving from the base gives it the back-office route, the access policy and
+/// the jalsanex API document.
+/// </summary>
+public class CallersJalsanexController : JalsanexControllerBase
+{
+    [HttpGet("hello")]
+    public IActionResult SayHello() => Ok("hello");
 }

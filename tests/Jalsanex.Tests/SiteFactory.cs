@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Jalsanex.Tests;
 
@@ -26,6 +27,8 @@ public sealed class SiteFactory : WebApplicationFactory<Program>
         }
         builder.UseContentRoot(ContentRoot);
         builder.UseWebRoot(Path.Combine(ServerSource, "wwwroot"));
+        // A site finds the controllers in its own assemblies; this one finds the test's, as a caller's.
+        builder.ConfigureServices(services => services.AddControllers().AddApplicationPart(typeof(SiteFactory).Assembly));
         builder.UseSetting("ConnectionStrings:umbracoDbDSN", $"Data Source={Path.Combine(ContentRoot, "Umbraco.sqlite.db")};Cache=Shared;Foreign Keys=True;Pooling=True");
     }
 

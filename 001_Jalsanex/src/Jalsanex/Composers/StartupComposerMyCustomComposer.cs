@@ -3,6 +3,7 @@ using Jalsanex.Components;
 using Jalsanex.Configuration;
 using Jalsanex.Models;
 using Jalsanex.Services;
+using Umbraco.Cms.Api.Common.OpenApi;
 using Umbraco.Cms.Core.Composing;
 using Umbraco.Cms.Core.DependencyInjection;
 using Umbraco.Cms.Core.Events;
@@ -14,7 +15,7 @@ namespace Jalsanex.Composers;
 
 /// <summary>
 /// Registers the index fields, the indexer component, the startup migration handler, the
-/// authenticator-app two-factor provider and the Swagger options.
+/// authenticator-app two-factor provider and the jalsanex OpenAPI document.
 /// </summary>
 public sealed class StartupComposerMyCustomComposer : IComposer
 {
@@ -24,7 +25,8 @@ public sealed class StartupComposerMyCustomComposer : IComposer
         builder.Components().Append<IndexerComponent>();
         builder.AddNotificationHandler<UmbracoApplicationStartedNotification, StartupComposerHandler>();
         new BackOfficeIdentityBuilder(builder.Services).AddTwoFactorProvider<UmbracoUserAppAuthenticator>("Authenticator App Provider");
-        builder.Services.ConfigureOptions<ConfigureSwaggerGenOptions>();
+        // The document name must match the MapToApi value.
+        builder.AddBackOfficeOpenApiDocument("jalsanex", ConfigureOpenApiOptions.Configure);
     }
 }
 
