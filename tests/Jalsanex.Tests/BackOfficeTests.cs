@@ -142,6 +142,7 @@ public class BackOfficeTests(SiteFactory site)
         var document = await client.GetFromJsonAsync<JsonElement>("/umbraco/openapi/jalsanex.json");
 
         Assert.Equal("Jalsanex Management Api", document.GetProperty("info").GetProperty("title").GetString());
+        Assert.Equal("Latest", document.GetProperty("info").GetProperty("version").GetString());
         var path = Assert.Single(document.GetProperty("paths").EnumerateObject());
         Assert.Equal("/umbraco/jalsanex/api/v1/jalsanex/hello", path.Name);
         Assert.Equal(nameof(CallersJalsanexController.SayHello), path.Value.GetProperty("get").GetProperty("operationId").GetString());

@@ -25,8 +25,7 @@ public sealed class StartupComposerMyCustomComposer : IComposer
         builder.Components().Append<IndexerComponent>();
         builder.AddNotificationHandler<UmbracoApplicationStartedNotification, StartupComposerHandler>();
         new BackOfficeIdentityBuilder(builder.Services).AddTwoFactorProvider<UmbracoUserAppAuthenticator>("Authenticator App Provider");
-        // The document name must match the MapToApi value.
-        builder.AddBackOfficeOpenApiDocument("jalsanex", ConfigureOpenApiOptions.Configure);
+        builder.AddBackOfficeOpenApiDocument("jalsanex", new ConfigureSwaggerGenOptions().Configure);
     }
 }
 

@@ -5,11 +5,12 @@ namespace Jalsanex.Configuration;
 /// <summary>
 /// Defines the jalsanex OpenAPI document that MapToApi("jalsanex") on the controller base refers to.
 /// </summary>
-public static class ConfigureOpenApiOptions
+public class ConfigureSwaggerGenOptions
 {
-    public static void Configure(BackOfficeOpenApiDocumentBuilder document)
+    public void Configure(BackOfficeOpenApiDocumentBuilder document)
     {
-        // Operation IDs are bare action names, so actions need unique names.
+        // The document name (the composer's) must match the MapToApi value. Operation IDs are bare
+        // action names, so actions need unique names.
         document.WithTitle("Jalsanex Management Api").ConfigureOpenApiOptions(options =>
         {
             options.AddDocumentTransformer((doc, _, _) =>
