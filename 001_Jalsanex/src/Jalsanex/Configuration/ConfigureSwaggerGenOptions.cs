@@ -1,28 +1,30 @@
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Options;
-using Microsoft.OpenApi;
-using Swashbuckle.AspNetCore.SwaggerGen;
+using Umbraco.Cms.Api.Common.OpenApi;
 
 namespace Jalsanex.Configuration;
 
 /// <summary>
-/// Defines the jalsanex Swagger document that MapToApi("jalsanex") on the controller base refers to.
+/// Defines the jalsanex OpenAPI document that MapToApi("jalsanex") on the controller base refers to.
 /// </summary>
-public class ConfigureSwaggerGenOptions : IConfigureOptions<SwaggerGenOptions>
+public class ConfigureSwaggerGenOptions
 {
-    public void Configure(SwaggerGenOptions options)
+    public void Configure(BackOfficeOpenApiDocumentBuilder document)
     {
-        // The document name must match the MapToApi value. Operation IDs are bare action names, so
-        // actions need unique names.
-        options.SwaggerDoc(
-            "jalsanex",
-            new OpenApiInfo
+        // The document name (the composer's) must match the MapToApi value. Operation IDs are bare
+        // action names, so actions need unique names.
+        document.WithTitle("Jalsanex Management Api").ConfigureOpenApiOptions(options =>
+        {
+            options.AddDocumentTransformer((doc, _, _) =>
             {
-                Title = "Jalsanex Management Api",
-                Version = "Latest"
+                doc.Info.Version = "Latest";
+                return Task.CompletedTask;
             });
 
-        // Use the action name as operation ID
-        options.CustomOperationIds(e => e.ActionDescriptor.RouteValues["action"] ?? "");
+            // Use the action name as operation ID
+            options.AddOperationTransformer((operation, context, _) =>
+            {
+                operation.OperationId = context.Description.ActionDescriptor.RouteValues["action"] ?? "";
+                return Task.CompletedTask;
+            });
+        });
     }
 }
