@@ -25,8 +25,9 @@ var app = builder.Build();
 
 await app.BootUmbracoAsync();
 
-// Forwarded headers, appsettings defaults, static files, robots.txt and the Jalsanex endpoints
-// come before Umbraco's pipeline; the domain and path redirects run before Umbraco routes a page.
+// Forwarded headers, appsettings defaults, robots.txt and the Jalsanex endpoints come before
+// Umbraco's pipeline, the static files at its start after the image processor; the domain and
+// path redirects run before Umbraco routes a page.
 app.UseJalsanex();
 app.UseJalsanexRouting();
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.HttpOverrides;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Serilog;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -18,6 +19,7 @@ using Umbraco.Cms.Core.DependencyInjection;
 using Umbraco.Cms.Core.Models.PublishedContent;
 using Umbraco.Cms.Core.Notifications;
 using Umbraco.Cms.Core.Services;
+using Umbraco.Cms.Web.Common.ApplicationBuilder;
 using Umbraco.Extensions;
 
 // ReSharper disable CheckNamespace
@@ -229,10 +231,15 @@ public static class StartupHelpers
             provider.Mappings.TryAdd(mapping.Key, mapping.Value);
         }
 
-        app.UseStaticFiles(new StaticFileOptions
+        // Served from Umbraco's pipeline, after its image processor (an earlier filter), so that
+        // media URLs with resize commands are processed rather than served as stored.
+        app.Services.GetRequiredService<IOptions<UmbracoPipelineOptions>>().Value.AddFilter(new UmbracoPipelineFilter("JalsanexStaticFiles")
         {
-            ContentTypeProvider = provider,
-            ServeUnknownFileTypes = true
+            PrePipeline = pipeline => pipeline.UseStaticFiles(new StaticFileOptions
+            {
+                ContentTypeProvider = provider,
+                ServeUnknownFileTypes = true
+            })
         });
     }
 
