@@ -79,15 +79,15 @@ public class EndpointsTests(SiteFactory site)
     {
         var permalink = "logo-" + Guid.NewGuid().ToString("N")[..8];
         var media = MediaService.CreateMedia("Logo", -1, "jalsanexThemedImage");
-        SetFile(media, "umbracoFile", "light.png", Png(4, 2));
-        SetFile(media, "darkModeImage", "dark.png", Png(2, 4));
+        SetFile(media, "umbracoFile", "light.png", Png(40, 20));
+        SetFile(media, "darkModeImage", "dark.png", Png(40, 80));
         media.SetValue("permalink", permalink);
         MediaService.Save(media);
 
         media = MediaService.GetById(media.Id)!;
         Assert.Equal(2m, media.GetValue<decimal>("aspectRatio"));
-        Assert.Equal(2, media.GetValue<int>("darkModeWidth"));
-        Assert.Equal(4, media.GetValue<int>("darkModeHeight"));
+        Assert.Equal(40, media.GetValue<int>("darkModeWidth"));
+        Assert.Equal(80, media.GetValue<int>("darkModeHeight"));
         Assert.Equal(0.5m, media.GetValue<decimal>("darkModeAspectRatio"));
 
         var client = site.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
@@ -101,11 +101,15 @@ public class EndpointsTests(SiteFactory site)
             await Task.Delay(250);
         }
 
-        var light = await client.GetAsync($"/themedimage/{permalink}/light?width=100");
+        var light = await client.GetAsync($"/themedimage/{permalink}/light?width=20");
+        var darkResized = await client.GetAsync($"/themedimage/{permalink}/dark?width=20");
 
         Assert.Equal(HttpStatusCode.Redirect, dark.StatusCode);
         Assert.EndsWith("/dark.png", dark.Headers.Location!.ToString());
-        Assert.EndsWith("/light.png?width=100&quality=90", light.Headers.Location!.ToString());
+        Assert.Contains("/light.png?width=20&quality=90&hmac=", light.Headers.Location!.ToString());
+        // The image processor applies the width only to a URL signed with the site's HMAC key.
+        Assert.Equal(new Size(20, 10), Image.Identify(await client.GetByteArrayAsync(light.Headers.Location)).Size);
+        Assert.Equal(new Size(20, 40), Image.Identify(await client.GetByteArrayAsync(darkResized.Headers.Location)).Size);
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using Examine.Search;
 using Microsoft.AspNetCore.Antiforgery;
 using Jalsanex.Services;
 using Umbraco.Cms.Core;
+using Umbraco.Cms.Core.Models;
 using Umbraco.Cms.Core.PropertyEditors.ValueConverters;
 using Umbraco.Extensions;
 
@@ -68,8 +69,6 @@ public sealed class ThemedImageDownload : IJalsanexEndpointBase
                             return;
                         }
 
-                        string additionalParams = string.Empty;
-
                         // A missing or non-numeric __NodeId ends the request with an empty body
                         // and the default status.
                         if (!searchResults.First().Values.TryGetValue("__NodeId", out string? sNodeId))
@@ -127,15 +126,15 @@ public sealed class ThemedImageDownload : IJalsanexEndpointBase
 
                         // The ".svg" check is case-sensitive, and a null URL gets no parameters.
                         // For example, width=800 with the default quality appends
-                        // "?width=800&quality=90".
+                        // "?width=800&quality=90" and the HMAC signature the image processor checks.
                         if (width > 0 && !imageUrl?.EndsWith(".svg") == true)
                         {
-                            additionalParams = $"?width={width}&quality={quality}";
+                            imageUrl = globalStateService.ImageUrlGenerator.GetImageUrl(new ImageUrlGenerationOptions(imageUrl) { Width = width, Quality = quality });
                         }
 
                         // This is a temporary (302) redirect, so clients don't cache the theme
                         // choice permanently.
-                        httpContext.Response.Redirect(imageUrl + additionalParams);
+                        httpContext.Response.Redirect(imageUrl ?? string.Empty);
                         return;
                     }
                 }
