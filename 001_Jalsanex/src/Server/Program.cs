@@ -23,6 +23,8 @@ builder.Services.PostConfigure<Umbraco.Cms.Core.Configuration.Models.GlobalSetti
 
 var app = builder.Build();
 
+// The appsettings defaults are written before Umbraco boots, as the install at its start reads them.
+app.EnsureAppSettings();
 await app.BootUmbracoAsync();
 
 // Forwarded headers, appsettings defaults, robots.txt and the Jalsanex endpoints come before

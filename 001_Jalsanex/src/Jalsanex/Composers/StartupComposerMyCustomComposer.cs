@@ -23,16 +23,16 @@ public sealed class StartupComposerMyCustomComposer : IComposer
     {
         builder.Services.ConfigureOptions<ConfigureExternalIndexOptions>();
         builder.Components().Append<IndexerComponent>();
-        builder.AddNotificationHandler<UmbracoApplicationStartedNotification, StartupComposerHandler>();
+        builder.AddNotificationHandler<UmbracoApplicationStartingNotification, StartupComposerHandler>();
         new BackOfficeIdentityBuilder(builder.Services).AddTwoFactorProvider<UmbracoUserAppAuthenticator>("Authenticator App Provider");
         builder.AddBackOfficeOpenApiDocument("jalsanex", new ConfigureSwaggerGenOptions().Configure);
     }
 }
 
 /// <summary>
-/// Runs the jalsanex table migrations and the schema update after the application has started.
+/// Runs the jalsanex table migrations and the schema update while the application starts, before it takes requests.
 /// </summary>
-public sealed class StartupComposerHandler : INotificationHandler<UmbracoApplicationStartedNotification>
+public sealed class StartupComposerHandler : INotificationHandler<UmbracoApplicationStartingNotification>
 {
     //Umbraco Services
     private readonly Umbraco.Cms.Core.Scoping.ICoreScopeProvider _scopeProvider;
@@ -61,7 +61,7 @@ public sealed class StartupComposerHandler : INotificationHandler<UmbracoApplica
     /// Handles the notification of the Start of the Application 
     /// </summary>
     /// <param name="notification">Notification Contract</param>
-    public void Handle(UmbracoApplicationStartedNotification notification)
+    public void Handle(UmbracoApplicationStartingNotification notification)
     {
         // Below Run (for example while installing or upgrading) the database may not be ready, so
         // nothing is migrated.
