@@ -185,10 +185,12 @@ namespace Jalsanex.Controllers
                     _globalStateService.RuntimeCache.Clear("utility~utility/clearcaches");
 
                 }
-                catch
+                catch (Exception ex)
                 {
-                    jsonData.StatusCode = HttpStatusCode.Forbidden;
-                    jsonData.Details = "Invalid key";
+                    _globalStateService.Logger.LogError(ex, "Utility => ClearCaches => Failed");
+                    _globalStateService.RuntimeCache.Clear("utility~utility/clearcaches");
+                    jsonData.StatusCode = HttpStatusCode.InternalServerError;
+                    jsonData.Details = "Error";
                 }
             }
             else
@@ -201,9 +203,10 @@ namespace Jalsanex.Controllers
                 _globalStateService.HttpContextAccessor.HttpContext.Response.StatusCode = (int)jsonData.StatusCode;
             }
 
-            // This is logged even when the key did not match, so the message alone does not prove
-            // the caches were cleared.
-            _globalStateService.Logger.LogInformation("Utility => ClearCaches => Done");
+            if (key == Apikey && jsonData.StatusCode == HttpStatusCode.OK)
+            {
+                _globalStateService.Logger.LogInformation("Utility => ClearCaches => Done");
+            }
             return await ValueTask.FromResult(jsonData);
         }
     }
