@@ -53,6 +53,8 @@ public class AssetProcessorController : Controller
         {
             css.Append(await System.IO.File.ReadAllTextAsync(cssPath ?? string.Empty));
 
+            var pendingSizes = new List<(string Code, int Size)>();
+
             foreach (var item in ScssHelpers.BreakpointMenuCodes)
             {
                 // Breakpoints with no value in the theme keep the pixel values already compiled
@@ -75,14 +77,18 @@ public class AssetProcessorController : Controller
                     css.Replace($"(max-width: {oldSize - 1}px)", $"(max-width: {item.Value}-1)");
                     css.Replace($"(min-width:{oldSize}px)", $"(min-width:{item.Value})");
                     css.Replace($"(max-width:{oldSize - 1}px)", $"(max-width:{item.Value}-1)");
-
-                    // This second pass only acts on tokens written by the pass above, so it has to
-                    // run after it.
-                    css.Replace($"(min-width: {item.Value})", $"(min-width: {newSize}px)");
-                    css.Replace($"(max-width: {item.Value}-1)", $"(max-width: {newSize - 1}px)");
-                    css.Replace($"(min-width:{item.Value})", $"(min-width:{newSize}px)");
-                    css.Replace($"(max-width:{item.Value}-1)", $"(max-width:{newSize - 1}px)");
+                    pendingSizes.Add((item.Value, newSize));
                 }
+            }
+
+            // This second pass only acts on tokens written by the pass above, so it has to
+            // run after that pass has finished for every breakpoint.
+            foreach (var (code, newSize) in pendingSizes)
+            {
+                css.Replace($"(min-width: {code})", $"(min-width: {newSize}px)");
+                css.Replace($"(max-width: {code}-1)", $"(max-width: {newSize - 1}px)");
+                css.Replace($"(min-width:{code})", $"(min-width:{newSize}px)");
+                css.Replace($"(max-width:{code}-1)", $"(max-width:{newSize - 1}px)");
             }
         }
 
