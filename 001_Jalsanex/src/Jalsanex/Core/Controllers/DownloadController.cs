@@ -64,11 +64,10 @@ namespace Jalsanex.Core.Controllers
             // "samplea.pdf", which keeps the ".pdf" extension.
             if (!filename.StartsWith(".")) { filename = "sample" + filename; }
 
-            // An extension the provider does not know throws here rather than falling back to a
-            // generic type.
+            // An extension the provider does not know falls back to a generic type.
             if (!FileProvider.TryGetContentType(filename, out var contentType))
             {
-                throw new System.ArgumentOutOfRangeException("No matching content type found for file " + filename + ".");
+                contentType = "application/octet-stream";
             }
 
             if (contentType.IsEmpty()) { contentType = "application/octet-stream"; }
