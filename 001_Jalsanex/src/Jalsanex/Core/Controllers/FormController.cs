@@ -149,7 +149,7 @@ public class FormController : UmbracoApiController
                     var uploadedMediaIds = new Dictionary<string, List<int>>();
                     var uploadedMedia = new Dictionary<string, List<UploadedFileInfo>>();
 
-                    if (form.SaveSubmissions)
+                    if (form.SaveSubmissions || sendEmail)
                     {
                         var submissionName = new StringBuilder();
 
@@ -190,7 +190,7 @@ public class FormController : UmbracoApiController
                                     {
                                         Filename = media.Name,
                                         MediaId = media.Id,
-                                        MediaUdi = Udi.Create("document", media.Key).ToString(),
+                                        MediaUdi = Udi.Create("media", media.Key).ToString(),
                                         Size = media.Value<long>("umbracoBytes", null, null, default, 0),
                                         Url = media.Url(mode: UrlMode.Absolute)
                                     });
@@ -198,24 +198,27 @@ public class FormController : UmbracoApiController
                             }
                         }
 
-                        submissionName.TrimEnd(" - ");
-
-                        //If a submission name is indeterminable from the form submission, just call it Untitled.
-                        if (submissionName.Length < 1)
+                        if (form.SaveSubmissions)
                         {
-                            submissionName.Append("Untitled");
+                            submissionName.TrimEnd(" - ");
+
+                            //If a submission name is indeterminable from the form submission, just call it Untitled.
+                            if (submissionName.Length < 1)
+                            {
+                                submissionName.Append("Untitled");
+                            }
+
+                            submissionData.Append(await GetAllFieldData(form, request, uploadedMedia, MemberManager));
+
+                            var submissionContent = StateService.ContentService.Create(submissionName.ToString(), form.Key, "formSubmission");
+                            submissionContent.SetValue("formContent", submissionData.ToString());
+                            if (uploadedMedia.Any())
+                            {
+                                submissionContent.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
+                            }
+
+                            StateService.ContentService.SaveAndPublish(submissionContent);
                         }
-
-                        submissionData.Append(await GetAllFieldData(form, request, uploadedMedia, MemberManager));
-
-                        var submissionContent = StateService.ContentService.Create(submissionName.ToString(), form.Key, "formSubmission");
-                        submissionContent.SetValue("formContent", submissionData.ToString());
-                        if (uploadedMedia.Any())
-                        {
-                            submissionContent.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
-                        }
-
-                        StateService.ContentService.SaveAndPublish(submissionContent);
                     }
 
                     // Send email
