@@ -45,10 +45,10 @@ public static class RestSecurity
                 if (Strings.HasValue(payload))
                 {
                     var document = System.Text.Json.JsonDocument.Parse(payload);
-                    // GetProperty throws KeyNotFoundException when the payload has no "key" claim,
-                    // and nothing here catches it.
-                    var keyProperty = document.RootElement.GetProperty("key");
-                    var tokenKey = keyProperty.GetString() ?? string.Empty;
+                    // A payload with no "key" claim yields an empty key, so null is returned.
+                    var tokenKey = document.RootElement.TryGetProperty("key", out var keyProperty)
+                        ? keyProperty.GetString() ?? string.Empty
+                        : string.Empty;
 
                     if (Identify.IsGuid(tokenKey))
                     {
@@ -274,12 +274,13 @@ public static class RestSecurity
 
             if (statusCode != HttpStatusCode.OK)
             {
-                // The key comes from the payload without signature verification, so any
-                // well-formed token can have its failure count increased.
+                // The key comes from the payload, and its failure count is only increased when
+                // the token's signature verifies.
                 var key = GetKeyFromToken(httpRequest);
                 // ReSharper disable once InvertIf
 
-                if (key != null)
+                if (key != null &&
+                    Secrets.VerifyJwt(httpRequest.GetAuthorizationBearer(), config.Base64Secret) == Secrets.JwtStatus.Valid)
                 {
                     var failures = 0;
                     // ReSharper disable once InvertIf
