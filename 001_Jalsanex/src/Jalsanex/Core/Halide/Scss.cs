@@ -49,10 +49,9 @@ public static class Scss
                 && scssFileText.IndexOf(delims[0], StringComparison.Ordinal) <
                 scssFileText.IndexOf(delims[1], StringComparison.Ordinal))
             {
-                // With RemoveEmptyEntries, a file that starts with BEGIN or ends with END gives
-                // fewer than three chunks. In that case the old imports are not removed, and when
-                // there is one chunk nothing is written.
-                var chunks = scssFileText.Split(delims, StringSplitOptions.RemoveEmptyEntries).ToList();
+                // Empty entries are kept, so a file that starts with BEGIN or ends with END still
+                // gives three chunks, with an empty first or last chunk.
+                var chunks = scssFileText.Split(delims, StringSplitOptions.None).ToList();
 
                 if (chunks.Count == 3)
                 {
