@@ -16,6 +16,7 @@ public sealed class SqlServer
 
         sqlCommand.CommandText = sqlExecuteSettings.CommandText;
         sqlCommand.Connection = sqlConnection;
+        if (sqlExecuteSettings.CommandTimeoutSeconds > 0) sqlCommand.CommandTimeout = sqlExecuteSettings.CommandTimeoutSeconds;
 
         if (sqlExecuteSettings.ParametersDictionary.Any())
         {
@@ -64,6 +65,7 @@ public sealed class SqlServer
             {
                 sqlCommand.CommandText = sqlExecuteSettings.CommandText;
                 sqlCommand.Connection = sqlConnection;
+                if (sqlExecuteSettings.CommandTimeoutSeconds > 0) sqlCommand.CommandTimeout = sqlExecuteSettings.CommandTimeoutSeconds;
 
                 if (sqlExecuteSettings.ParametersDictionary.Any())
                 {
