@@ -77,7 +77,7 @@ namespace Jalsanex.Core.Halide
                                 var nextDest = Path.Combine(destPath, subSourceDirectory.Name);
                                 // Subfolders are copied one at a time, each awaited before the
                                 // next.
-                                await DirectoryCopy(subSourceDirectory.FullName, nextDest, overwrite);
+                                await DirectoryCopy(subSourceDirectory.FullName, nextDest, overwrite, excludeFolders, excludeFiles);
                             }
                         }
                     }
