@@ -458,7 +458,7 @@ namespace Jalsanex.Core.Helpers
             // Later declarations win when a variable name repeats, so injectedStyles is appended
             // last and can override any generated value. Trim removes the trailing space left by
             // each "; " fragment.
-            markupOpen.Append($"\r\n<div id=\"{jsSelector}\" {markupHideClasses}class=\"content-block {GetBlockCssClass(block)}\" style=\"{(markupMargins + markupTopMargin + markupBottomMargin + markupTypeExtraStyles + markupColorExtraStyles + markupBackgroundImage + markupElasticWidth + markupGridLayout + injectedStyles).Trim()}\">");
+            markupOpen.Append($"\r\n<div id=\"{jsSelector}\" class=\"{markupHideClasses}content-block {GetBlockCssClass(block)}\" style=\"{(markupMargins + markupTopMargin + markupBottomMargin + markupTypeExtraStyles + markupColorExtraStyles + markupBackgroundImage + markupElasticWidth + markupGridLayout + injectedStyles).Trim()}\">");
 
             if (injectMarkup.HasValue())
             {
