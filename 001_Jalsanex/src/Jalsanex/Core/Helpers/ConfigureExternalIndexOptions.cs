@@ -28,9 +28,9 @@ namespace Jalsanex.Core.Helpers
         {
             if (name?.Equals("ExternalIndex") == true)
             {
-                // The two true arguments restrict the index to published, unprotected items; the
+                // The arguments true and false restrict the index to published, unprotected items; the
                 // public access service and scope provider are needed to check protection.
-                options.Validator = new ContentValueSetValidator(true, true, _publicAccessService, _scopeProvider);
+                options.Validator = new ContentValueSetValidator(true, false, _publicAccessService, _scopeProvider);
             }
         }
         /// <summary>
