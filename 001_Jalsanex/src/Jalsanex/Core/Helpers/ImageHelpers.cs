@@ -170,7 +170,7 @@ namespace Jalsanex.Core.Helpers
 
             // The crop URL is built only to borrow its query string, which is then appended to the
             // dark-mode source so both images get the same crop.
-            var crops = media.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+            var crops = media.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
 
             var querystring = string.Empty;
             if(crops.Contains('?'))
@@ -209,7 +209,7 @@ namespace Jalsanex.Core.Helpers
                 return result;
             }
 
-            var crops = file.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+            var crops = file.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
 
             var querystring = string.Empty;
             if(crops.Contains('?'))
@@ -364,10 +364,10 @@ namespace Jalsanex.Core.Helpers
             // The click script goes on the img only when there is no link; otherwise it is already
             // on the anchor. A max of 9999 or more means no limit.
             result = $"{hrefStart}<img id=\"{imageId}\" class=\"{settings.ImageCssClass}\" src=\"{imgSrc}\" alt=\"{imageDescription}\" raw-url=\"{imgSrc}\"{((settings.LinkUrl.IsEmpty()) ? clickScript : string.Empty)} style=\"{
-                (((settings.MinWidthRems > 0) ? $"min-width: {settings.MinWidthRems:N2}rem; " : string.Empty)
-                + ((settings.MaxWidthRems < 9999) ? $"max-width: {settings.MaxWidthRems:N2}rem;" : string.Empty)
-                + ((settings.MinHeightRems > 0) ? $"min-height: {settings.MinHeightRems:N2}rem; " : string.Empty)
-                + ((settings.MaxHeightRems < 9999) ? $"max-height: {settings.MaxHeightRems:N2}rem;" : string.Empty)).Trim()
+                (((settings.MinWidthRems > 0) ? $"min-width: {settings.MinWidthRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem; " : string.Empty)
+                + ((settings.MaxWidthRems < 9999) ? $"max-width: {settings.MaxWidthRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem;" : string.Empty)
+                + ((settings.MinHeightRems > 0) ? $"min-height: {settings.MinHeightRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem; " : string.Empty)
+                + ((settings.MaxHeightRems < 9999) ? $"max-height: {settings.MaxHeightRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem;" : string.Empty)).Trim()
             }{
                 ((settings.LinkUrl.IsEmpty() && clickScript.HasValue()) ? " cursor: pointer;" : string.Empty)
             }\" />{hrefEnd}";
