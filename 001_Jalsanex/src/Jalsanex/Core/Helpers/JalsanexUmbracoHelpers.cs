@@ -123,6 +123,9 @@ public static class ScssHelpers
 
 public static class ShortCodeHelpers
 {
+	[ThreadStatic]
+	private static HashSet<string>? _activeShortCodes;
+	
 	/// <summary>
 	/// Replaces {{name}} tokens with built-in values or with the "value" property of matching
 	/// shortcode child nodes, recursively, then optionally encodes spaced ampersands.
@@ -155,11 +158,20 @@ public static class ShortCodeHelpers
 					else
 					{
 						var shortCodeContentNode = shortCodes?.Children?.FirstOrDefault(s => s.Name.ToLower() == shortCodeText);
-						if (shortCodeContentNode != null)
+						if (shortCodeContentNode != null && (_activeShortCodes ??= new HashSet<string>()).Add(shortCodeText))
 						{
-							// Recursion has no depth guard, so a shortcode whose value contains
-							// its own token never stops.
-							pooledSb.Replace(parsedShortCode.Value, PublishedContentHelpers.SafeValue(shortCodeContentNode, "value", string.Empty, null, null, default).ProcessShortCodes(stateService, htmlEncodeAmpersands));
+							// A shortcode already being expanded on this thread is left as written,
+							// so self or mutual references stop.
+							string expanded;
+							try
+							{
+								expanded = PublishedContentHelpers.SafeValue(shortCodeContentNode, "value", string.Empty, null, null, default).ProcessShortCodes(stateService, htmlEncodeAmpersands);
+							}
+							finally
+							{
+								_activeShortCodes.Remove(shortCodeText);
+							}
+							pooledSb.Replace(parsedShortCode.Value, expanded);
 							// Automatically Clean Up Unneeded WYSIWYG Paragraph Breaks
 							pooledSb.Replace("<p><p>", "<p>");
 							// These cleanups run on the whole buffer after each substitution, not
