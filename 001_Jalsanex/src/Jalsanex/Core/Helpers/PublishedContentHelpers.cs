@@ -20,12 +20,12 @@ public static class PublishedContentHelpers
 		{
 			// A null node yields a bare document Udi rather than null, so callers always receive a
 			// Udi.
-			return new GuidUdi(new Uri("umb://document"));
+			return new GuidUdi(Constants.UdiEntityType.Document, Guid.Empty);
 		}
 
 		// Resolves the Udi through the content service by id; when that lookup or GetUdi gives
 		// null, it falls back to the same bare document Udi.
-		return ContentHelpers.GetCurrentById(contentService, content.Id)?.GetUdi() ?? new GuidUdi(new Uri("umb://document"));
+		return ContentHelpers.GetCurrentById(contentService, content.Id)?.GetUdi() ?? new GuidUdi(Constants.UdiEntityType.Document, Guid.Empty);
 	}
 
 	/// <summary>
