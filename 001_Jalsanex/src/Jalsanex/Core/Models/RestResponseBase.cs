@@ -22,7 +22,7 @@ namespace Jalsanex.Core.Models
 
     [JsonSerializable(typeof(RestResponseBase))]
     [JsonSourceGenerationOptions(WriteIndented = false, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
-    internal partial class RestResponseBaseJsonSerializerContext : JsonSerializerContext
+    public partial class RestResponseBaseJsonSerializerContext : JsonSerializerContext
     {
 
     }
