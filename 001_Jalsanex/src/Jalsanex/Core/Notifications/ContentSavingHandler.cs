@@ -36,7 +36,7 @@ namespace Jalsanex.Core.Notifications
                     string validSiteAccessKeyURLs = string.Empty;
                     // The site root is the smallest ancestor id other than -1; with no such
                     // ancestor, no links are built and the "none" message is written.
-                    int siteRootId = node.GetAncestorIds()?.Where(i => i != -1).Min() ?? -1;
+                    int siteRootId = node.GetAncestorIds()?.Where(i => i != -1).DefaultIfEmpty(-1).Min() ?? -1;
 
                     if (siteRootId != -1)
                     {
