@@ -29,8 +29,8 @@ namespace Jalsanex.Core.Notifications
         /// </summary>
         public void Handle(ContentMovedToRecycleBinNotification notification)
         {
-            // The list is reused across notifications, so stale ids are cleared first.
-            AffectedFormIds.Clear();
+            // Ids are collected per notification and merged into the list enlisted for the scope.
+            List<Guid> affectedFormIds = new List<Guid>();
             foreach (MoveEventInfo<IContent> item in notification.MoveInfoCollection)
             {
                 if (item.Entity.ContentType.Alias.Equals("FormSubmission", StringComparison.InvariantCultureIgnoreCase))
@@ -43,20 +43,30 @@ namespace Jalsanex.Core.Notifications
                     {
                         if (formSubmission.Parent.ContentType.Alias.Equals("Form", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            if (!AffectedFormIds.Contains(formSubmission.Parent.Key))
+                            if (!affectedFormIds.Contains(formSubmission.Parent.Key))
                             {
-                                AffectedFormIds.Add(formSubmission.Parent.Key);
+                                affectedFormIds.Add(formSubmission.Parent.Key);
                             }
                         }
                     }
                 }
             }
 
-            if (AffectedFormIds.Any())
+            if (affectedFormIds.Any())
             {
                 // Uses a key distinct from the publish handler's, so both recounts can be enlisted
                 // in the same scope.
-                ScopeProvider.Context?.Enlist("TrashedFormSubmissionCounts", _ => NotificationHelpers.UpdateFormSubmissionCounts(StateService, AffectedFormIds), 100);
+                List<Guid>? enlistedFormIds = ScopeProvider.Context?.Enlist("TrashedFormSubmissionCounts", () => new List<Guid>(), (_, formIds) => NotificationHelpers.UpdateFormSubmissionCounts(StateService, formIds), 100);
+                if (enlistedFormIds is not null)
+                {
+                    foreach (Guid formId in affectedFormIds)
+                    {
+                        if (!enlistedFormIds.Contains(formId))
+                        {
+                            enlistedFormIds.Add(formId);
+                        }
+                    }
+                }
             }
         }
     }
