@@ -92,12 +92,12 @@ public sealed class ThemedImageDownload : IJalsanexEndpointBase
                         {
                             // we are retrieving it from the index because we cannot retrieve it from the cache yet
                             searchResults.First().Values.TryGetValue("umbracoFile", out imageUrl);
-                            if (string.IsNullOrEmpty(imageUrl) && theme != "light")
+                            if (theme != "light")
                             {
                                 bool hasDarkImage = searchResults.First().Values.TryGetValue("darkModeImage", out imageUrl);
 
                                 // Fallback in case the dev has not filled the dark image
-                                if (!hasDarkImage)
+                                if (!hasDarkImage || string.IsNullOrEmpty(imageUrl))
                                 {
                                     searchResults.First().Values.TryGetValue("umbracoFile", out imageUrl);
                                 }
