@@ -225,7 +225,7 @@ public static class ImageHelpers
             return imageSrc;
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
-        string cropURL = media.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+        string cropURL = media.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
         string QS = string.Empty;
         if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
@@ -263,7 +263,7 @@ public static class ImageHelpers
             return imageSrc;
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
-        string cropURL = mediaWithCrops.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+        string cropURL = mediaWithCrops.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
         string QS = string.Empty;
         if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
