@@ -192,10 +192,10 @@ public static partial class PageHelpers
     if (freshnessDays <= 0) return dateTime;
 
     //Get the lowest acceptable date
-    var updatedDate = dateTime.AddDays(-1 * freshnessDays);
+    var updatedDate = DateTime.Now.AddDays(-1 * freshnessDays);
 
     //Exit early if this date is not too old
-    if (updatedDate >= DateTime.Now.AddDays(-1 * (freshnessDays + 1))) return dateTime;
+    if (dateTime >= updatedDate) return dateTime;
 
     //Create a consistent date seed based on the original date. We can confirm pages don't get SO fresh that google gets suspicious, nut updating them randomly each week.
     var rand = new Random((dateTime.Year * 365) + (dateTime.Month * 30) + (dateTime.Day));
