@@ -174,7 +174,7 @@ public static class UmbracoSchemaContainerHelpers
                 {
                     // A failed delete still sets the container out value, so the caller gets it
                     // alongside false.
-                    contentTypeService.DeleteContainer(container.Id);
+                    isSuccessful = contentTypeService.DeleteContainer(container.Id).Success;
                 }
                 catch
                 {
