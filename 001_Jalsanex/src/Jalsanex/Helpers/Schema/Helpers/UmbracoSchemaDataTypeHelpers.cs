@@ -49,7 +49,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             // Look up by the config's key, not by name. A null result means SaveDataType will
             // create a fresh data type with this key.
@@ -86,7 +86,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -126,7 +126,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             // This looks up by the key directly, not through GetDataType, so exceptions from the
             // lookup here are not swallowed.
@@ -167,7 +167,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -247,7 +247,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
 
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
@@ -277,7 +277,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -311,7 +311,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -346,7 +346,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -377,7 +377,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -409,7 +409,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -447,7 +447,7 @@ namespace Jalsanex.Helpers.Schema.Helpers
             IDataType? dataType = dataTypeService.GetAsync(dataTypeConfig.EditorName).Result;
             if (dataType != null && dataType.Key != dataTypeConfig.Key)
             {
-                dataTypeService.DeleteAsync(dataType.Key, Constants.Security.SuperUserKey);
+                dataTypeService.DeleteDataType(dataType.Key);
             }
             dataType = GetDataType(dataTypeService, dataTypeConfig.Key);
 
@@ -543,6 +543,16 @@ namespace Jalsanex.Helpers.Schema.Helpers
             // can stay synchronous and return a plain bool. The result is true only when the
             // create or update call reported success.
             return dataTypeService.SaveDataTypeAsync(dataType, editor, dataTypeConfig, configuration).GetAwaiter().GetResult();
+        }
+
+        private static void DeleteDataType(this IDataTypeService dataTypeService, Guid key)
+        {
+            // Blocks until the delete finishes so the following create sees its outcome.
+            var deleteResult = dataTypeService.DeleteAsync(key, Constants.Security.SuperUserKey).GetAwaiter().GetResult();
+            if (!deleteResult.Success)
+            {
+                Log.Error("Could not delete data type {Key}: {Status}", key, deleteResult.Status);
+            }
         }
 
         private static string? GetPropertyEditorUiAlias(string editorAlias)
