@@ -69,7 +69,12 @@ public static class UmbracoSchemaTemplateHelpers
             // The template body comes from Views/<alias>.cshtml under the content root. A missing
             // or unreadable file throws, is logged, and makes this return false.
             template.Content = System.IO.File.ReadAllText(Path.Combine(globalStateService.WebHostEnvironment.ContentRootPath, "Views", alias + ".cshtml"));
-            globalStateService.TemplateService.CreateAsync(template, Constants.Security.SuperUserKey);
+            var attempt = globalStateService.TemplateService.CreateAsync(template, Constants.Security.SuperUserKey).GetAwaiter().GetResult();
+            if (!attempt.Success)
+            {
+                Log.Error($"Template {alias} could not be created: {attempt.Status}");
+                return false;
+            }
 
             return true;
         }
