@@ -235,7 +235,7 @@ public static partial class UmbracoSchema
                         Key = globalStateService.MediaTypeService.Get(Identifiers.ThemedImage[0])?.Key ?? Guid.Empty
                     });
                     folder.AllowedContentTypes = allowedContentTypes;
-                    globalStateService.MediaTypeService.UpdateAsync(folder, Constants.Security.SuperUserKey);
+                    if (!globalStateService.MediaTypeService.UpdateAsync(folder, Constants.Security.SuperUserKey).GetAwaiter().GetResult().Success) success = false;
                 }
             }
 
@@ -403,8 +403,7 @@ SELECT 1;"))
                         propertyType.DataTypeId = imageCropper.Id;
                         propertyType.DataTypeKey = imageCropper.Key;
                     }
-                    globalStateService.MediaTypeService.UpdateAsync(mediaType, Constants.Security.SuperUserKey);
-                    success = true;
+                    success = globalStateService.MediaTypeService.UpdateAsync(mediaType, Constants.Security.SuperUserKey).GetAwaiter().GetResult().Success;
                 }
 
                 // Now wrap the file values stored on themed image media items in an ImageCropperValue
