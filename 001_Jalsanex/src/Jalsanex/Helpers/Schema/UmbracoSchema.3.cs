@@ -161,8 +161,7 @@ namespace Jalsanex.Helpers.Schema
                         docType.DocumentTypeObject?.SetDefaultTemplate(xmlSiteMapTemplate);
                         if (docType.DocumentTypeObject != null)
                         {
-                            _ = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey);
-                            result = true;
+                            result = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey).Result.Success;
                         }
                         else
                         {
@@ -260,9 +259,7 @@ namespace Jalsanex.Helpers.Schema
                                     docType.DocumentTypeObject.AddContentType(docTypeItem);
                             }
 
-                            _ = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey);
-
-                            result = true;
+                            result = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey).Result.Success;
                         }
                         else
                         {
@@ -377,9 +374,7 @@ namespace Jalsanex.Helpers.Schema
                                     docType.DocumentTypeObject.AddContentType(docTypeItem);
                             }
 
-                            _ = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey);
-
-                            result = true;
+                            result = contentTypeService.CreateAsync(docType.DocumentTypeObject, Constants.Security.SuperUserKey).Result.Success;
                         }
                         else
                         {
