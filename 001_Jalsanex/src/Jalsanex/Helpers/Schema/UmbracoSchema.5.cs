@@ -130,7 +130,7 @@ namespace Jalsanex.Helpers.Schema
                 // Uses .Result instead of GetAwaiter().GetResult(), so a failure is raised as an
                 // AggregateException. The catch below still turns it into false. The lookup is by
                 // name, the same as for the rich text editor.
-                document.AddPropertyType(new PropertyTypeDto() { Key = Identifiers.FormSubmission[4], PropertyEditorAlias = Constants.PropertyEditors.Aliases.MediaPicker3, DataType = dataTypeService.GetAsync("Multiple Media Picker").Result, ValueStorageType = ValueStorageType.Integer, GroupAlias = "content", GroupName = "Content", Alias = "uploadedAttachments", Name = "Uploaded Attachments", Description = "Attachments uploaded when submitting a form", SortOrder = 3 });
+                document.AddPropertyType(new PropertyTypeDto() { Key = Identifiers.FormSubmission[4], PropertyEditorAlias = Constants.PropertyEditors.Aliases.MediaPicker3, DataType = dataTypeService.GetAsync("Multiple Media Picker").Result, ValueStorageType = ValueStorageType.Ntext, GroupAlias = "content", GroupName = "Content", Alias = "uploadedAttachments", Name = "Uploaded Attachments", Description = "Attachments uploaded when submitting a form", SortOrder = 3 });
 
                 document.AddContentTab("spam", "Spam");
                 // The label editor shows the raw content without letting editors change it, so it
