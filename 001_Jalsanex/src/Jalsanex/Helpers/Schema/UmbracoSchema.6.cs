@@ -75,12 +75,11 @@ namespace Jalsanex.Helpers.Schema
 					}
 				];
 
-				// UpdateAsync is neither awaited nor inspected, so this method returns true before
-				// the update completes, and any failure in it is not caught by the surrounding
-				// try.
-				contentTypeService.UpdateAsync(actualDocumentType, Constants.Security.SuperUserKey);
+				// UpdateAsync is waited on and its result is returned, so a failed update reports
+				// false and any exception from it is caught by the surrounding try.
+				var updateResult = contentTypeService.UpdateAsync(actualDocumentType, Constants.Security.SuperUserKey).GetAwaiter().GetResult();
 
-				return true;
+				return updateResult.Success;
 			}
 			catch
 			{
