@@ -36,11 +36,12 @@ public static class UmbracoSchemaMultipleTextStrings
                 Name = Identifiers.CategoriesMultipleTextStrings.Name
             };
 
-            // The task is discarded, so a failure inside CreateAsync does not reach this catch,
-            // and true is returned regardless.
-            _ = globalStateService.DataTypeService.CreateAsync(dataType, Umbraco.Cms.Core.Constants.Security.SuperUserKey);
+            // The task is awaited, so a failure inside CreateAsync reaches this catch, and the
+            // operation result decides the return value.
+            var result = globalStateService.DataTypeService.CreateAsync(dataType, Umbraco.Cms.Core.Constants.Security.SuperUserKey)
+                .GetAwaiter().GetResult();
 
-            return true;
+            return result.Success;
         }
         catch
         {
