@@ -89,6 +89,26 @@ public class PagesTests(SiteFactory site)
         }
     }
 
+    [Fact]
+    public async Task ShortCodeWhoseValueHoldsItselfIsExpandedOnce()
+    {
+        var shortCodes = Content.GetPagedChildren(Settings.Id, 0, 100, out _).First(c => c.ContentType.Alias == Identifiers.ShortCodes.Alias);
+        var motto = Content.Create("motto", shortCodes.Id, Identifiers.ShortCode.Alias);
+        motto.SetCultureName("motto", "en-US");
+        Publish(motto, ("value", "Always {{motto}}"));
+        var home = Home;
+        Publish(home, ("metaTitle", "Our {{motto}}"));
+        try
+        {
+            Assert.Contains("<title>Our Always {{motto}}</title>", await site.CreateClient().GetStringAsync("/"));
+        }
+        finally
+        {
+            Publish(home, ("metaTitle", null));
+            Content.Delete(motto);
+        }
+    }
+
     [Theory]
     [InlineData(false, null, true)]
     [InlineData(true, null, false)]

@@ -9,6 +9,9 @@ namespace Jalsanex.Helpers;
 /// </summary>
 public static class ShortCodeHelpers
 {
+    [ThreadStatic]
+    private static HashSet<string>? _expandingShortCodes;
+
     /// <summary>
     /// Processes the short codes for the value
     /// </summary>
@@ -157,9 +160,20 @@ public static class ShortCodeHelpers
             else if (shortCodes.ContainsKey(shortCode))
             {
                 // Configured values are expanded recursively, so they may contain placeholders of
-                // their own. A value that refers to itself never ends.
-                sb.Replace(match.Value,
-                    WithShortCodes(shortCodes[shortCode], shortCodes, globalStateService, htmlEncodeAmpersands));
+                // their own. A placeholder already being expanded is left as it is.
+                _expandingShortCodes ??= new HashSet<string>();
+                if (_expandingShortCodes.Add(shortCode))
+                {
+                    try
+                    {
+                        sb.Replace(match.Value,
+                            WithShortCodes(shortCodes[shortCode], shortCodes, globalStateService, htmlEncodeAmpersands));
+                    }
+                    finally
+                    {
+                        _expandingShortCodes.Remove(shortCode);
+                    }
+                }
             }
         }
 
