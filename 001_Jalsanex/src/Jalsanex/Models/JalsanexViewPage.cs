@@ -82,7 +82,7 @@ public abstract class JalsanexViewPage : UmbracoViewPage
                         var port = PageState.Port;
                         var isDefaultPort = port is 80 or 443;
 
-                        response.Redirect("https://" + host + (isDefaultPort ? "" : ":" + PageState.Port) + PageState.Path, true);
+                        response.Redirect("https://" + host + (isDefaultPort ? "" : ":" + PageState.Port) + PageState.Path + PageState.QueryString, true);
                     }
 
                     // This is set even when Response is null, so the domain and path redirects are
@@ -144,10 +144,10 @@ public abstract class JalsanexViewPage : UmbracoViewPage
                                 PageState.Path = $"/{(PageState.Path.Contains('?') ? PageState.Path[..PageState.Path.IndexOf('?')] : PageState.Path).Trim('/')}";
                                 var source = $"/{ (redirectContent.SafeValue("source", "").Contains('?') ? redirectContent.SafeValue("source", "")[..redirectContent.SafeValue("source", "").IndexOf('?')] : redirectContent.SafeValue("source", "")).Trim('/') }";
                                 // Absolute destinations keep their scheme, and relative ones get a
-                                // leading slash. A trailing slash is always added before the
-                                // optional query. For example, "shop" with "?a=1" gives
-                                // "/shop/?a=1".
-                                var destination = $"{ (redirectContent.SafeValue("destination", "").StartsWith("http:", StringComparison.Ordinal) || redirectContent.SafeValue("destination", "").StartsWith("https:", StringComparison.Ordinal) ? string.Empty : "/") }{ redirectContent.SafeValue("destination", "").Trim('/') }/{ (redirectContent.IsTrue("keepQueryString", false) ? PageState.QueryString : string.Empty) }";
+                                // leading slash. A trailing slash is added before the optional
+                                // query unless the destination already has a query. For example,
+                                // "shop" with "?a=1" gives "/shop/?a=1".
+                                var destination = $"{ (redirectContent.SafeValue("destination", "").StartsWith("http:", StringComparison.Ordinal) || redirectContent.SafeValue("destination", "").StartsWith("https:", StringComparison.Ordinal) ? string.Empty : "/") }{ redirectContent.SafeValue("destination", "").Trim('/') }{ (redirectContent.SafeValue("destination", "").Contains('?') ? string.Empty : "/") }{ (redirectContent.IsTrue("keepQueryString", false) ? PageState.QueryString : string.Empty) }";
 
                                 // The comparison goes through InvariantNotEquals with a double
                                 // negative. Only the first matching block redirects.
