@@ -247,12 +247,12 @@ namespace Jalsanex.Models.Media
 
 				if (MediaWithCrops != null)
 				{
-					// The dark image is stored as raw cropper JSON. If it has no Src, the raw
-					// source text itself is used as the URL.
+					// The dark image is stored as raw cropper JSON. If it is not cropper JSON, the
+					// raw source text itself is used as the URL.
 					string darkModeImageJson = MediaWithCrops.GetProperty("darkModeImage")?.GetSourceValue()?.ToString() ?? string.Empty;
 					ImageCropperValue? darkModeImageCropperValue = darkModeImageJson.Deserialize<ImageCropperValue>();
 					string darkSrc = (darkModeImageCropperValue?.Src ?? string.Empty)[..];
-					darkSrc = (string.IsNullOrEmpty(darkSrc) ? darkModeImageJson.ToString() ?? string.Empty : darkSrc).ProcessUrlScheme(GlobalStateService);
+					darkSrc = (darkModeImageCropperValue == null ? darkModeImageJson.ToString() ?? string.Empty : darkSrc).ProcessUrlScheme(GlobalStateService);
 					if (string.IsNullOrEmpty(darkSrc))
 						return true;
 					DarkModeImage.OriginalSrcUrl = darkSrc;
@@ -281,7 +281,7 @@ namespace Jalsanex.Models.Media
 						}
 						if (Media.Properties.TryGetValue("darkModeType", out IProperty? fileExtProp))
 							DarkModeImage.FileExtension = fileExtProp.GetValue()?.ToString() ?? string.Empty;
-						HasDarkImage = true;
+						HasDarkImage = !string.IsNullOrEmpty(DarkModeImage.OriginalSrcUrl);
 					}
 				}
 			}
