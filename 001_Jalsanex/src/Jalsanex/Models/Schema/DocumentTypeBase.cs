@@ -282,12 +282,17 @@ namespace Jalsanex.Models.Schema
 
             try
             {
-                // Matches by alias or by key, but removal is by alias only, so a key match under a
-                // different alias is left in place.
+                // Matches by alias or by key; a key match under a different alias is removed by its
+                // own alias.
+                var existingByKey = _documentTypeObject.PropertyTypes.FirstOrDefault(p => p.Key == dto.Key);
                 if ((_documentTypeObject.PropertyTypes.FirstOrDefault(p => p.Alias == dto.Alias)
-                    ?? _documentTypeObject.PropertyTypes.FirstOrDefault(p => p.Key == dto.Key)) is not null)
+                    ?? existingByKey) is not null)
                 {
                     _documentTypeObject.RemovePropertyType(dto.Alias);
+                    if (existingByKey is not null)
+                    {
+                        _documentTypeObject.RemovePropertyType(existingByKey.Alias);
+                    }
                 }
 
                 // Without a data type only the editor alias and storage type define the property.
