@@ -18,7 +18,11 @@ public sealed class MenuItem : EntityBase
     /// Reads one menu block; a submenu comes from a picked node whose own menu items are built
     /// recursively.
     /// </summary>
-    public MenuItem(IPublishedElement menuItem)
+    public MenuItem(IPublishedElement menuItem) : this(menuItem, new HashSet<int>())
+    {
+    }
+
+    private MenuItem(IPublishedElement menuItem, HashSet<int> visited)
     {
         Title = menuItem.SafeValue("title", "");
         Link = menuItem.SafeValue<Link>("link", null);
@@ -28,11 +32,12 @@ public sealed class MenuItem : EntityBase
         // No picked submenu leaves MenuItems empty.
         if (subchildrenPicker is null) return;
         
-        // A submenu that picks back to an ancestor would recurse without end, since nothing here
-        // tracks visited nodes.
+        // A submenu that picks back to a node already on the current path is not expanded again.
+        if (!visited.Add(subchildrenPicker.Id)) return;
         foreach(BlockListItem item in subchildrenPicker.SafeBlocklistValue("menuItems"))
         {
-            MenuItems.Add(new MenuItem(item.Content));
+            MenuItems.Add(new MenuItem(item.Content, visited));
         }
+        visited.Remove(subchildrenPicker.Id);
     }
 }
