@@ -113,6 +113,18 @@ public class EndpointsTests(SiteFactory site)
     }
 
     [Fact]
+    public void ThemedSvgWithAZeroHeightIsSavedWithNoAspectRatio()
+    {
+        var media = MediaService.CreateMedia("Rule", -1, "jalsanexThemedImage");
+        SetFile(media, "umbracoFile", "rule.svg", "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"10px\" height=\"0px\"/>"u8.ToArray());
+        MediaService.Save(media);
+
+        media = MediaService.GetById(media.Id)!;
+        Assert.Equal(10, media.GetValue<int>("umbracoWidth"));
+        Assert.Equal(0m, media.GetValue<decimal>("aspectRatio"));
+    }
+
+    [Fact]
     public void SavedCategoryGetsItsSegmentsAndSettingsTheirAccessKeyUrls()
     {
         var all = ContentService.GetRootContent().SelectMany(r => ContentService.GetPagedDescendants(r.Id, 0, 1000, out _).Prepend(r)).ToList();

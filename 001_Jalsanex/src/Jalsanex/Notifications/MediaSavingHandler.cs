@@ -50,7 +50,7 @@ public sealed class MediaSavingHandler : INotificationHandler<MediaSavingNotific
                                 if (widthAttr != null && decimal.TryParse(widthAttr.Value.TrimEnd("px").TrimEnd("rem").TrimEnd("em"), out decimal width)
                                     && heightAttr != null && decimal.TryParse(heightAttr.Value.TrimEnd("px").TrimEnd("rem").TrimEnd("em"), out decimal height))
                                 {
-                                    decimal aspectRatio = width != 0 ? width / height : 0;
+                                    decimal aspectRatio = height != 0 ? width / height : 0;
                                     item.SetValue("aspectRatio", aspectRatio);
                                     // The cast truncates: 24.5 becomes 24.
                                     item.SetValue("umbracoWidth", (int)width);
@@ -104,7 +104,7 @@ public sealed class MediaSavingHandler : INotificationHandler<MediaSavingNotific
                                         if (widthAttr != null && decimal.TryParse(widthAttr.Value.TrimEnd("px").TrimEnd("rem").TrimEnd("em"), out decimal width)
                                             && heightAttr != null && decimal.TryParse(heightAttr.Value.TrimEnd("px").TrimEnd("rem").TrimEnd("em"), out decimal height))
                                         {
-                                            decimal aspectRatio = width != 0 ? width / height : 0;
+                                            decimal aspectRatio = height != 0 ? width / height : 0;
                                             item.SetValue("darkModeAspectRatio", aspectRatio);
                                             item.SetValue("darkModeWidth", (int)width);
                                             item.SetValue("darkModeHeight", (int)height);
