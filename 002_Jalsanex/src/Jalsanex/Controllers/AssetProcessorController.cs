@@ -73,6 +73,14 @@ namespace Jalsanex.Controllers
                     // may be minified.
                     content.Replace( $"(min-width:{breakpoint}px)", $"(min-width:{item.Value})" );
                     content.Replace( $"(max-width:{breakpoint - 1}px)", $"(max-width:{item.Value}-1)" );
+                }
+            }
+
+            foreach ( var item in ScssHelpers.BreakpointMenuCodes )
+            {
+                if ( StateService.Theme.HasValue( $"{item.Value}BreakPoint" ) )
+                {
+                    var menuBreakpoint = StateService.Theme.Value<int>( $"{item.Value}BreakPoint" );
 
                     content.Replace( $"(min-width: {item.Value})", $"(min-width: {menuBreakpoint}px)" );
                     content.Replace( $"(max-width: {item.Value}-1)", $"(max-width: {menuBreakpoint - 1}px)" );
