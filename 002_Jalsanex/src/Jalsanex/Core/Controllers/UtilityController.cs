@@ -29,6 +29,7 @@ namespace Jalsanex.Core.Controllers
 			StateService = stateService;
 			Configuration = configuration;
 			ContentService = contentService;
+			apikey = configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_API_KEY";
 		}
 
 		[HttpGet]
@@ -40,7 +41,7 @@ namespace Jalsanex.Core.Controllers
 			};
 
 			//  Determine if it's a known key
-			if (key == apikey)
+			if (!string.IsNullOrEmpty(apikey) && key == apikey)
 			{
 				try
 				{
@@ -88,7 +89,7 @@ namespace Jalsanex.Core.Controllers
 			};
 
 			//  Determine if it's a known key
-			if (key == apikey)
+			if (!string.IsNullOrEmpty(apikey) && key == apikey)
 			{
 				try
 				{
@@ -127,7 +128,7 @@ namespace Jalsanex.Core.Controllers
 			StateService.CacheService["utility"].AddPermanent("utility/clearcaches", "");
 
 			//  Determine if it's a known key
-			if (key == apikey)
+			if (!string.IsNullOrEmpty(apikey) && key == apikey)
 			{
 				try
 				{
