@@ -26,8 +26,11 @@ namespace Jalsanex.Core.Halide
                 return default(T)!;
                 }
             // A value already of type T is returned as is. Anything else is converted from its
-            // string form, so "42" gives 42 for AsInt. Text that cannot be parsed makes
-            // Convert.ChangeType throw.
+            // string form, so "42" gives 42 for AsInt. Text that cannot be parsed throws.
+            if (typeof(T) == typeof(Guid) && obj is not Guid)
+                {
+                return (T)(object)Guid.Parse(obj.ToString() ?? string.Empty);
+                }
             return (obj is T t) ? t : (T)Convert.ChangeType((obj.ToString() ?? string.Empty), typeof(T));
             }
 
