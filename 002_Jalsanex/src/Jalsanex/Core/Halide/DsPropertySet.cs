@@ -344,7 +344,7 @@ namespace Jalsanex.Core.Halide
                 return value;
             }
 
-            if (value?.GetType() == typeof(List<DsPropertySet>) || value?.GetType() == typeof(IEnumerable<DsPropertySet>))
+            if (value is IEnumerable<DsPropertySet>)
             {
                 // Each set in a list is normalised in place; the list itself is kept.
                 foreach (var v in (IEnumerable<DsPropertySet>)value)
