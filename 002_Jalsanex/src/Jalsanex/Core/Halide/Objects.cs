@@ -224,6 +224,13 @@ namespace Jalsanex.Extensions
         /// <returns></returns>
         public static Type GetUnderlyingType(this Type type) => type.GetElementType() ?? type.GetGenericArguments().FirstOrDefault() ?? type;
 
+        private static object CopyCollection(object value)
+        {
+            if (value is string || value is not System.Collections.IEnumerable || !value.GetType().IsSerializable)
+                return value;
+            return typeof(Objects).GetMethod(nameof(DeepCopy)).MakeGenericMethod(value.GetType()).Invoke(null, new[] { value });
+        }
+
         /// <summary>
         /// Gets the classes in the loaded assemblies that can be created and derive from a base class, or implement an interface.
         /// </summary>
@@ -330,6 +337,9 @@ namespace Jalsanex.Extensions
                                         sd = sd.OrderBy(i => (i?.GetType().GetProperty(listSortProperty) != null && i.GetType().GetProperty(listSortProperty)?.GetValue(i) is IComparable) ? i.GetType().GetProperty(listSortProperty)?.GetValue(i) : 0).ToList();
                                     }
 
+                                    if (sd.Count > sl.Count)
+                                        syncSucceeded = false;
+
                                     for (int i = 0; i < sl.Count; i++)
                                     {
                                         object sl_ = sl.ElementAt(i);
@@ -351,7 +361,7 @@ namespace Jalsanex.Extensions
                                     }
                                 }
                                 if (!compareOnly)
-                                    sourceField.SetValue(destination, sourceFieldValue);
+                                    sourceField.SetValue(destination, CopyCollection(sourceFieldValue));
                             }
                             else
                             {
@@ -383,6 +393,9 @@ namespace Jalsanex.Extensions
                                         sd = sd.OrderBy(i => (i.GetType().GetProperty(listSortProperty) != null && i.GetType().GetProperty(listSortProperty)?.GetValue(i) is IComparable) ? i.GetType().GetProperty(listSortProperty)?.GetValue(i) : 0).ToList();
                                     }
 
+                                    if (sd.Count > sl.Count)
+                                        syncSucceeded = false;
+
                                     for (int i = 0; i < sl.Count; i++)
                                     {
                                         object sl_ = sl.ElementAt(i);
@@ -404,7 +417,7 @@ namespace Jalsanex.Extensions
                                     }
                                 }
                                 if (!compareOnly)
-                                    sourceProperty.SetValue(destination, sourcePropertyValue);
+                                    sourceProperty.SetValue(destination, CopyCollection(sourcePropertyValue));
                             }
                             else
                             {
