@@ -166,10 +166,11 @@ namespace Jalsanex.Core.Halide
 
 		public static void TrackHttpRequestResult(this HttpRequest httpRequest, HttpStatusCode? statusCode, RestSecurityConfig config, ICacheService cacheService)
 		{
-			if (httpRequest != null && statusCode.HasValue && statusCode != HttpStatusCode.OK)
+			if (httpRequest != null && statusCode.HasValue && ((int)statusCode.Value < 200 || (int)statusCode.Value > 299))
 			{
 				Guid? key = httpRequest.GetKeyFromToken();
-				if (key.HasValue)
+				Secrets.JwtStatus verifyJwtStatus = key.HasValue ? Secrets.VerifyJwt(httpRequest.GetAuthorizationBearer(), config.Base64Secret) : Secrets.JwtStatus.Invalid;
+				if (key.HasValue && verifyJwtStatus != Secrets.JwtStatus.Invalid && verifyJwtStatus != Secrets.JwtStatus.InvalidMissingExpiration && verifyJwtStatus != Secrets.JwtStatus.InvalidMissingPayload)
 				{
 					// TRACK failure
 					int failureCount = 0;
