@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
@@ -548,7 +549,7 @@ namespace Jalsanex.Core.Helpers
                         // nothing; 0 is still written.
                         if (content.HasValue(valuePropertyName) && content.Value<decimal>(valuePropertyName) > -1)
                         {
-                            styles += string.Format("--{0}-{1}: {2}rem; ", breakPointMenuCode, variableSuffix, content.Value<decimal>(valuePropertyName));
+                            styles += string.Format(CultureInfo.InvariantCulture, "--{0}-{1}: {2}rem; ", breakPointMenuCode, variableSuffix, content.Value<decimal>(valuePropertyName));
                         }
                     }
                 }
