@@ -93,7 +93,7 @@ namespace Jalsanex.Core.Helpers {
 		public static bool HasColorSetPickerValue(this IPublishedElement content, string propName = "", string colorPropName = "") {
 			if(content != null && content.HasProperty(propName) && content.HasValue(propName)) {
 				IPublishedContent colorSetPickerContent = content.Value<IPublishedContent>(propName);
-				return colorSetPickerContent.HasValue(colorPropName);
+				return colorSetPickerContent != null && colorSetPickerContent.HasValue(colorPropName);
 			}
 			return false;
 		}
