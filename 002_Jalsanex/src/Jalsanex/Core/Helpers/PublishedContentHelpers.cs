@@ -27,7 +27,7 @@ namespace Jalsanex.Core.Helpers
         /// For a null node this returns a document Udi with no id rather than null, so callers can
         /// always use the result; a non-null node costs a content service lookup by id.
         /// </summary>
-        public static Udi GetUdi(this IPublishedContent content, IContentService contentService) => content != null ? contentService.GetCurrentById(content.Id).GetUdi() : new GuidUdi(new Uri("umb://document"));
+        public static Udi GetUdi(this IPublishedContent content, IContentService contentService) => content != null ? contentService.GetCurrentById(content.Id).GetUdi() : Udi.Create(Constants.UdiEntityType.Document);
 
         #endregion
 
