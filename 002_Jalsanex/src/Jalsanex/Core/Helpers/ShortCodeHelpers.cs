@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalsanex.Core.Halide;
@@ -12,6 +13,9 @@ namespace Jalsanex.Core.Helpers
     /// </summary>
     public static class ShortCodeHelpers
     {
+        // Names of codes currently being expanded on this thread.
+        [ThreadStatic]
+        private static HashSet<string> _expanding;
         public static string ProcessShortCodes(this string value, IStateService stateService, bool htmlEncodeAmpersands = true)
         {
             // The builder is pooled; every path below must reach the Return call, so no early
@@ -49,9 +53,29 @@ namespace Jalsanex.Core.Helpers
                         {
                             string shortCodeValue = foundShortCode.SafeValue("value", "").Trim();
 
-                            // Recursion expands codes inside a code's own value; a code whose
-                            // value refers back to itself has no depth limit.
-                            input.Replace(item.ToString(), ProcessShortCodes(shortCodeValue, stateService, htmlEncodeAmpersands));
+                            // Recursion expands codes inside a code's own value; a code already
+                            // being expanded further up the chain is left as its placeholder.
+                            if (_expanding == null)
+                            {
+                                _expanding = new HashSet<string>();
+                            }
+
+                            if (!_expanding.Add(shortCodeText))
+                            {
+                                continue;
+                            }
+
+                            string expandedValue;
+                            try
+                            {
+                                expandedValue = ProcessShortCodes(shortCodeValue, stateService, htmlEncodeAmpersands);
+                            }
+                            finally
+                            {
+                                _expanding.Remove(shortCodeText);
+                            }
+
+                            input.Replace(item.ToString(), expandedValue);
 
                             // Expanded values often carry their own block markup, so wrapping
                             // paragraph tags from the editor are collapsed, e.g. "<p><h2>" becomes
