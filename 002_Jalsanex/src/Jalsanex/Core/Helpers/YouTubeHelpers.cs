@@ -14,7 +14,7 @@ namespace Jalsanex.Core.Helpers
         public static string GetYouTubeVideoId(this string url)
         {
             // Surrounding quotes and backslashes are removed, as values may arrive JSON-escaped.
-            url = url.Trim('"', '\\');
+            url = url?.Trim('"', '\\');
 
             var result = url;
 
@@ -55,7 +55,7 @@ namespace Jalsanex.Core.Helpers
 
             string[] keys = { "?v=", "/embed/", "youtu.be/" };
 
-            youtubeUrlOrCode = youtubeUrlOrCode.Trim('"', '\\');
+            youtubeUrlOrCode = youtubeUrlOrCode?.Trim('"', '\\');
 
             if (youtubeUrlOrCode.HasValue())
             {
@@ -112,7 +112,7 @@ namespace Jalsanex.Core.Helpers
             //https://youtu.be/e7YdHXSpmw8
             //e7YdHXSpmw8
 
-            youtubeUrlOrCode = youtubeUrlOrCode.Trim('"', '\\');
+            youtubeUrlOrCode = youtubeUrlOrCode?.Trim('"', '\\');
 
             if (youtubeUrlOrCode.HasValue())
             {
