@@ -296,9 +296,9 @@ namespace Jalsanex.Core.Services
                 if (this.HttpContextAccessor.HttpContext == null)
                     return retVal;
 
-                // A cookie value that is not an integer makes int.Parse throw here.
+                // A cookie value that is not an integer leaves the mode at 0.
                 if (this.HttpContextAccessor.HttpContext.Request.Cookies.ContainsKey("theme"))
-                    retVal = int.Parse(this.HttpContextAccessor.HttpContext.Request.Cookies["theme"] ?? "0");
+                    int.TryParse(this.HttpContextAccessor.HttpContext.Request.Cookies["theme"] ?? "0", out retVal);
 
                 if (!(this.Theme?.DetectDarkMode ?? false) && retVal == 0)
                     retVal = 1;
