@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using SixLabors.ImageSharp;
+using System;
 using System.IO;
 using Jalsanex.Core.Constants;
 using Jalsanex.Core.Halide;
@@ -43,19 +44,26 @@ namespace Jalsanex.Notifications
                     // value.
                     if ( darkModeImage.HasValue() )
                     {
-                        using ( var image = Image.Load( Storage.MapPath( darkModeImage, StateService.HttpContextAccessor.HttpContext, false ) ) )
+                        try
                         {
-                            if ( image != null )
+                            using ( var image = Image.Load( Storage.MapPath( darkModeImage, StateService.HttpContextAccessor.HttpContext, false ) ) )
                             {
-                                var pyhysicalFile = new FileInfo( Storage.MapPath( darkModeImage, StateService.HttpContextAccessor.HttpContext, false ) ?? string.Empty );
+                                if ( image != null )
+                                {
+                                    var pyhysicalFile = new FileInfo( Storage.MapPath( darkModeImage, StateService.HttpContextAccessor.HttpContext, false ) ?? string.Empty );
 
-                                item.SetValue( "darkModeWidth", image.Width );
-                                item.SetValue( "darkModeHeight", image.Height );
-                                item.SetValue( "darkModeSize", pyhysicalFile.Length );
-                                // Extension includes the leading dot, for example ".png" is stored
-                                // as "png".
-                                item.SetValue( "darkModeType", pyhysicalFile.Extension.Trim( "." ) );
+                                    item.SetValue( "darkModeWidth", image.Width );
+                                    item.SetValue( "darkModeHeight", image.Height );
+                                    item.SetValue( "darkModeSize", pyhysicalFile.Length );
+                                    // Extension includes the leading dot, for example ".png" is stored
+                                    // as "png".
+                                    item.SetValue( "darkModeType", pyhysicalFile.Extension.Trim( "." ) );
+                                }
                             }
+                        }
+                        catch ( Exception )
+                        {
+                            // The sizes keep the zero values set above.
                         }
                     }
                 }
