@@ -196,7 +196,8 @@ public static class RestSecurity
     }
 
     /// <summary>
-    /// Counts any non-OK status as a failure toward the key's blacklist threshold. A null status
+    /// Counts any non-OK status as a failure toward the key's blacklist threshold when the token's
+    /// signature verifies. A null status
     /// counts as no failure.
     /// </summary>
     public static void TrackHttpRequestResult(this HttpRequest httpRequest, HttpStatusCode? statusCode, RestSecurityConfig config, IAppPolicyCache cacheService)
@@ -206,7 +207,8 @@ public static class RestSecurity
             if (statusCode.HasValue && statusCode != HttpStatusCode.OK)
             {
                 var key = httpRequest.GetKeyFromToken();
-                if (key is not null)
+                var verifyResult = httpRequest.GetAuthorizationBearer().VerifyJwt(config.Base64Secret);
+                if (key is not null && verifyResult is not (Secrets.JwtStatus.Invalid or Secrets.JwtStatus.InvalidMissingExpiration or Secrets.JwtStatus.InvalidMissingPayload))
                 {
                     var failures = 0;
                     // Here the key is a Guid, so its string form gives the same cache keys that
