@@ -40,10 +40,10 @@ public static class Scss
                 {
                     if (scss.IndexOf(delims[0], StringComparison.Ordinal) < scss.IndexOf(delims[1], StringComparison.Ordinal))
                     {
-                        // Split with RemoveEmptyEntries gives three chunks when there is text
-                        // before, between and after the markers. If nothing sits between them
-                        // there are two chunks, and the old list stays empty.
-                        var chunks = new List<string>(scss.Split(delims, StringSplitOptions.RemoveEmptyEntries));
+                        // Split gives three chunks: the text before, between and after the
+                        // markers, any of which may be empty. If nothing sits between them the
+                        // old list stays empty.
+                        var chunks = new List<string>(scss.Split(delims, StringSplitOptions.None));
                         if (chunks.Count == 3)
                         {
                             // Each line of the existing block becomes an entry, so it can be
@@ -53,9 +53,8 @@ public static class Scss
                             chunks.RemoveAt(1);
                         }
 
-                        // If the file starts or ends exactly at a marker, fewer chunks remain, no
-                        // partials are added, and chunks[1] in the rebuild may not exist. That
-                        // case ends up in the catch block.
+                        // If a marker appears more than once, the chunk count differs and no
+                        // partials are added.
                         if (chunks.Count == 2)
                         {
                             foreach (var partialPath in partialPaths)
@@ -260,7 +259,7 @@ public static class Scss
                 {
                     if (scss.IndexOf(delims[0], StringComparison.Ordinal) < scss.IndexOf(delims[1], StringComparison.Ordinal))
                     {
-                        var chunks = new List<string>(scss.Split(delims, StringSplitOptions.RemoveEmptyEntries));
+                        var chunks = new List<string>(scss.Split(delims, StringSplitOptions.None));
                         if (chunks.Count == 3)
                         {
                             var list = chunks[1].Split(new [] {'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
