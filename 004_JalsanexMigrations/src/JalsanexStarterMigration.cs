@@ -94,9 +94,8 @@ namespace Jalsanex.Migrations
                     using (var cmd = new SqlCommand())
                     {
 
-                        // Any failure while reading the stored version is swallowed.
-                        // currentVersion then stays empty, and the first-time branch imports the
-                        // full package.
+                        // Any failure while reading the stored version stops the migration, so an
+                        // existing site is not treated as a first-time install.
                         try
                         {
 
@@ -130,7 +129,11 @@ WHERE [key] LIKE '%Jalsanex Starter%'
                             }
 
                         }
-                        catch { }
+                        catch (Exception e)
+                        {
+                            Logger.LogError(e, "Jalsanex Starter => Unable to read installed version");
+                            throw;
+                        }
 
                     }
 
