@@ -103,11 +103,10 @@ namespace Jalsanex.Controllers
                 filename = $"sample{filename}";
             }
 
-            // An unrecognised extension throws, so the request fails instead of sending a default
-            // type.
+            // An unrecognised extension falls back to a generic type.
             if ( !FileProvider.TryGetContentType( filename, out string contentType ) )
             {
-                throw new ArgumentOutOfRangeException( $"No matching content type found for file {filename}." );
+                contentType = "application/octet-stream";
             }
 
             if ( contentType.IsEmpty() )

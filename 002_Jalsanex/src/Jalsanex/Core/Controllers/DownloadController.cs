@@ -91,7 +91,7 @@ namespace Jalsanex.Core.Controllers
 			}
 			if (!FileProvider.TryGetContentType(filename, out string contentType))
 			{
-				throw new System.ArgumentOutOfRangeException("No matching content type found for file " + filename + ".");
+				contentType = "application/octet-stream";
 			}
 			if (contentType.IsEmpty())
 			{
