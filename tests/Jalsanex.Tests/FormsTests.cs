@@ -52,6 +52,21 @@ public class FormsTests(SiteFactory site)
     }
 
     [Fact]
+    public async Task MailOfAFormThatSavesNoSubmissionsLinksItsUploads()
+    {
+        var (form, fields) = CreateForm("Mail only " + Guid.NewGuid().ToString("N")[..6], saveSubmissions: false);
+        var mail = Path.Combine(site.ContentRoot, "umbraco", "Data", "Mail");
+        var mailsBefore = Directory.Exists(mail) ? Directory.GetFiles(mail, "*.eml") : [];
+
+        var mediaId = await Upload(form, fields, Guid.NewGuid().ToString("N"));
+        Assert.Equal("OK", (await Submit(form, fields, "Bo", "See attached", attachments: $"[{mediaId}]"))["details"]!.GetValue<string>());
+
+        Assert.Empty(ContentService.GetPagedChildren(form.Id, 0, 10, out _));
+        var sent = Assert.Single(Directory.GetFiles(mail, "*.eml").Except(mailsBefore));
+        Assert.Contains(">notes.txt</a>", System.IO.File.ReadAllText(sent));
+    }
+
+    [Fact]
     public async Task FormViewRendersWhatSubmitFormAccepts()
     {
         var (form, fields) = CreateForm("View " + Guid.NewGuid().ToString("N")[..6]);
@@ -226,7 +241,7 @@ public class FormsTests(SiteFactory site)
     /// A form under the installed forms node: a required name, a message and a file upload field,
     /// with the honeypot on and an e-mail recipient.
     /// </summary>
-    private (IContent Form, Dictionary<string, Guid> Fields) CreateForm(string name, bool filterJunk = false)
+    private (IContent Form, Dictionary<string, Guid> Fields) CreateForm(string name, bool filterJunk = false, bool saveSubmissions = true)
     {
         var types = site.Services.GetRequiredService<IContentTypeService>();
         var formsNode = ContentService.GetRootContent().SelectMany(r => ContentService.GetPagedDescendants(r.Id, 0, 1000, out _))
@@ -255,7 +270,7 @@ public class FormsTests(SiteFactory site)
         form.SetValue("formFields", blocks.ToJsonString(), "en-US");
         form.SetValue("emailRecipients", "office@example.com", "en-US");
         form.SetValue("includeHoneypot", true);
-        form.SetValue("saveSubmissions", true);
+        form.SetValue("saveSubmissions", saveSubmissions);
         form.SetValue("filterJunk", filterJunk);
         ContentService.Save(form);
         ContentService.Publish(form, ["*"]);

@@ -208,8 +208,8 @@ namespace Jalsanex.Controllers
                     // To prepare for email and/or database storage
                     StringBuilder submissionName = new();
 
-                    // Process it for database storage?
-                    if (form.Value<bool>("saveSubmissions", culture))
+                    // Uploaded files are collected for database storage and for the email
+                    if (form.Value<bool>("saveSubmissions", culture) || sendEmail)
                     {
                         submissionName = new();
 
@@ -258,25 +258,29 @@ namespace Jalsanex.Controllers
                             }
                         }
 
-                        submissionName.TrimEnd(" - ", StringComparison.Ordinal);
-                        if (submissionName.Length < 1)
+                        // Process it for database storage?
+                        if (form.Value<bool>("saveSubmissions", culture))
                         {
-                            submissionName.Append("Untitled");
+                            submissionName.TrimEnd(" - ", StringComparison.Ordinal);
+                            if (submissionName.Length < 1)
+                            {
+                                submissionName.Append("Untitled");
+                            }
+
+                            submissionData.Append(await GetAllFieldData(form, request, uploadedMedia, memberManager, false, culture));
+
+                            // Save to database
+                            var sb = globalStateService.ContentService.Create(submissionName.ToString(), form.Key, "jalsanexFormSubmission");
+                            sb.SetValue("formContent", submissionData.ToString());
+                            sb.SetValue("rawContent", rawContent.Trim().Trim('{').Trim('}'));
+                            if (uploadedMedia.Any())
+                            {
+                                sb.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
+                            }
+
+                            globalStateService.ContentService.Save(sb);
+                            globalStateService.ContentService.Publish(sb, ["*"]);
                         }
-
-                        submissionData.Append(await GetAllFieldData(form, request, uploadedMedia, memberManager, false, culture));
-
-                        // Save to database
-                        var sb = globalStateService.ContentService.Create(submissionName.ToString(), form.Key, "jalsanexFormSubmission");
-                        sb.SetValue("formContent", submissionData.ToString());
-                        sb.SetValue("rawContent", rawContent.Trim().Trim('{').Trim('}'));
-                        if (uploadedMedia.Any())
-                        {
-                            sb.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
-                        }
-
-                        globalStateService.ContentService.Save(sb);
-                        globalStateService.ContentService.Publish(sb, ["*"]);
                     }
 
                     if (!sendEmail)
