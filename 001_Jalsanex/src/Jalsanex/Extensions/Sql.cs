@@ -11,6 +11,7 @@ public sealed class Sql
         using SqlCommand comm = new();
         comm.CommandText = sqlExecuteSettings.CommandText;
         comm.Connection = conn;
+        if (sqlExecuteSettings.CommandTimeoutSeconds > 0) comm.CommandTimeout = sqlExecuteSettings.CommandTimeoutSeconds;
 
         // Any parameter switches the command to stored-procedure mode, so CommandText must then be
         // a procedure name; with none it runs as plain text.
@@ -58,6 +59,7 @@ public sealed class Sql
         await using SqlCommand comm = new();
         comm.CommandText = sqlExecuteSettings.CommandText;
         comm.Connection = conn;
+        if (sqlExecuteSettings.CommandTimeoutSeconds > 0) comm.CommandTimeout = sqlExecuteSettings.CommandTimeoutSeconds;
 
         if (sqlExecuteSettings.ParametersDictionary.Any())
         {
