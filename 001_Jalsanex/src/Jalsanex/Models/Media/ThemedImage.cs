@@ -442,12 +442,12 @@ namespace Jalsanex.Models.Media
 				if ((imageSettings.MinWidthRems > 0d) || (imageSettings.MaxWidthRems < 9999d) || (imageSettings.MinHeightRems > 0d) || (imageSettings.MaxHeightRems < 9999d) || (string.IsNullOrEmpty(imageSettings.LinkUrl) && !string.IsNullOrEmpty(clickScript)))
 				{
 					markupImgLight.Append(" style=\"");
-					// Invariant "N2" keeps a '.' decimal point in CSS whatever the site culture,
-					// so 12.5 becomes "12.50rem".
-					markupImgLight.Append(imageSettings.MinWidthRems > 0d ? $"min-width: {imageSettings.MinWidthRems.ToString("N2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
-					markupImgLight.Append(imageSettings.MaxWidthRems < 9999d ? $"max-width: {imageSettings.MaxWidthRems.ToString("N2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
-					markupImgLight.Append(imageSettings.MinHeightRems > 0d ? $"min-height: {imageSettings.MinHeightRems.ToString("N2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
-					markupImgLight.Append(imageSettings.MaxHeightRems < 9999d ? $"max-height: {imageSettings.MaxHeightRems.ToString("N2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
+					// Invariant "F2" keeps a '.' decimal point in CSS whatever the site culture,
+					// with no group separator, so 12.5 becomes "12.50rem" and 1000 "1000.00rem".
+					markupImgLight.Append(imageSettings.MinWidthRems > 0d ? $"min-width: {imageSettings.MinWidthRems.ToString("F2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
+					markupImgLight.Append(imageSettings.MaxWidthRems < 9999d ? $"max-width: {imageSettings.MaxWidthRems.ToString("F2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
+					markupImgLight.Append(imageSettings.MinHeightRems > 0d ? $"min-height: {imageSettings.MinHeightRems.ToString("F2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
+					markupImgLight.Append(imageSettings.MaxHeightRems < 9999d ? $"max-height: {imageSettings.MaxHeightRems.ToString("F2", CultureInfo.InvariantCulture)}rem; " : string.Empty);
 					markupImgLight.Append(string.IsNullOrEmpty(imageSettings.LinkUrl) && !string.IsNullOrEmpty(clickScript) ? " cursor: pointer;" : string.Empty);
 					markupImgLight.Append('"');
 				}
