@@ -70,21 +70,22 @@ public class SiteServicesTests(SiteFactory site)
     }
 
     [Theory]
-    [InlineData("/old-page")]
-    [InlineData("/Old-Page/?utm=1")]
-    public async Task RoutingMiddlewareAppliesAPathRedirectFromTheSettings(string path)
+    [InlineData("/old-page", "new-page", "/new-page/")]
+    [InlineData("/Old-Page/?utm=1", "new-page", "/new-page/")]
+    [InlineData("/old-page", "shop?tab=2", "/shop?tab=2")]
+    public async Task RoutingMiddlewareAppliesAPathRedirectFromTheSettings(string path, string destination, string location)
     {
         var globalStateService = site.Services.GetRequiredService<GlobalStateService>();
         var settingsType = globalStateService.ContentTypeService.Get(Identifiers.Settings.Alias)!;
         var settings = globalStateService.ContentService.GetPagedOfType(settingsType.Id, 0, 1, out _, null).Single();
-        settings.SetValue("pathRedirects", RedirectBlock(Identifiers.PathRedirect.NodeKey, "/old-page/", "new-page", "301"));
+        settings.SetValue("pathRedirects", RedirectBlock(Identifiers.PathRedirect.NodeKey, "/old-page/", destination, "301"));
         globalStateService.ContentService.Save(settings);
         globalStateService.ContentService.Publish(settings, ["*"]);
 
         var response = await site.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false }).GetAsync(path);
 
         Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
-        Assert.Equal("/new-page/", response.Headers.Location?.OriginalString);
+        Assert.Equal(location, response.Headers.Location?.OriginalString);
     }
 
     [Theory]

@@ -101,11 +101,11 @@ public sealed class RoutingMiddleware
             }
 
             // Absolute destinations keep their scheme, relative ones get a leading slash; a
-            // trailing slash is always added before the optional query.
+            // trailing slash is added before the optional query unless the destination has one.
             var isAbsolute = destination.StartsWith("http:", StringComparison.Ordinal) || destination.StartsWith("https:", StringComparison.Ordinal);
 
             permanent = redirectContent.SafeValue("code", "") == "301";
-            return $"{(isAbsolute ? string.Empty : "/")}{destination.Trim('/')}/{(keepQueryString ? queryString : string.Empty)}";
+            return $"{(isAbsolute ? string.Empty : "/")}{destination.Trim('/')}{(destination.Contains('?') ? string.Empty : "/")}{(keepQueryString ? queryString : string.Empty)}";
         }
 
         return null;
