@@ -14,7 +14,7 @@ public static class YouTubeHelpers
 	/// </summary>
 	public static string GetYouTubeVideoId(this string url)
 	{
-		url = url.Trim('\"', '\\');
+		url = url?.Trim('\"', '\\');
 		var result = url;
 		if (url.HasValue() && url.StartsWith("http"))
 		{
@@ -42,7 +42,7 @@ public static class YouTubeHelpers
 	{
 		var result = string.Empty;
 		var parsedPrefixes = new [] { "?v=", "/embed/", "youtu.be/" };
-		youtubeUrlOrCode = youtubeUrlOrCode.Trim('\"', '\\');
+		youtubeUrlOrCode = youtubeUrlOrCode?.Trim('\"', '\\');
 		if (youtubeUrlOrCode.HasValue())
 		{
 			var baseUrl = protocol + "www.youtube.com/embed/";
@@ -84,7 +84,7 @@ public static class YouTubeHelpers
 	public static string GetYoutubeEmbedCode(this string youtubeUrlOrCode, string protocol = "//")
 	{
 		var result = string.Empty;
-		youtubeUrlOrCode = youtubeUrlOrCode.Trim('\"', '\\');
+		youtubeUrlOrCode = youtubeUrlOrCode?.Trim('\"', '\\');
 		if (youtubeUrlOrCode.HasValue())
 		{
 			// The parameters start with "?", so a URL that already has a query string ends up with
