@@ -196,15 +196,14 @@ public static class RestSecurity
     }
 
     /// <summary>
-    /// Counts any non-OK status as a failure toward the key's blacklist threshold when the token's
-    /// signature verifies. A null status
-    /// counts as no failure.
+    /// Counts any status outside 2xx as a failure toward the key's blacklist threshold when the
+    /// token's signature verifies. A null status counts as no failure.
     /// </summary>
     public static void TrackHttpRequestResult(this HttpRequest httpRequest, HttpStatusCode? statusCode, RestSecurityConfig config, IAppPolicyCache cacheService)
     {
         if (httpRequest is not null)
         {
-            if (statusCode.HasValue && statusCode != HttpStatusCode.OK)
+            if (statusCode.HasValue && ((int)statusCode.Value < 200 || (int)statusCode.Value > 299))
             {
                 var key = httpRequest.GetKeyFromToken();
                 var verifyResult = httpRequest.GetAuthorizationBearer().VerifyJwt(config.Base64Secret);

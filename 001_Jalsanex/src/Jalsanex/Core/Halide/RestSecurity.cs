@@ -272,7 +272,7 @@ public static class RestSecurity
         {
             // ReSharper disable once InvertIf
 
-            if (statusCode != HttpStatusCode.OK)
+            if ((int)statusCode.Value < 200 || (int)statusCode.Value > 299)
             {
                 // The key comes from the payload, and its failure count is only increased when
                 // the token's signature verifies.
