@@ -365,7 +365,7 @@ public static class Scss
                 && scssFileText.IndexOf(delims[0], StringComparison.Ordinal) <
                 scssFileText.IndexOf(delims[1], StringComparison.Ordinal))
             {
-                var chunks = scssFileText.Split(delims, StringSplitOptions.RemoveEmptyEntries).ToList();
+                var chunks = scssFileText.Split(delims, StringSplitOptions.None).ToList();
 
                 if (chunks.Count == 3)
                 {

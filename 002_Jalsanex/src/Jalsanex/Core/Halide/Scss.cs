@@ -51,10 +51,9 @@ public static class Scss
             if (originalText.Length > (delims[0].Length + delims[1].Length) && originalText.Contains(delims[0]) && originalText.Contains(delims[1]) && originalText.IndexOf(delims[0], StringComparison.Ordinal) < originalText.IndexOf(delims[1], StringComparison.Ordinal))
             {
                 // Split the original text between the markers, so we separate the before, inserted, and after sections
-                List<string> chunks = new(originalText.Split(delims, StringSplitOptions.RemoveEmptyEntries));
-                // RemoveEmptyEntries drops empty pieces, so there are three chunks only when the
-                // text before, between and after the markers is non-empty. Adjacent markers give
-                // two chunks and skip straight to the injection step.
+                List<string> chunks = new(originalText.Split(delims, StringSplitOptions.None));
+                // Empty pieces are kept, so the text before, between and after the markers gives
+                // three chunks, any of which may be empty.
                 if (chunks.Count == 3)
                 {
                     // Save the partials that we injected previously as a fast way to determine if anything modified later on
@@ -336,10 +335,9 @@ public static class Scss
             if (originalText.Length > (delims[0].Length + delims[1].Length) && originalText.Contains(delims[0]) && originalText.Contains(delims[1]) && originalText.IndexOf(delims[0], StringComparison.Ordinal) < originalText.IndexOf(delims[1], StringComparison.Ordinal))
             {
                 // Split the original text between the markers, so we separate the before, inserted, and after sections
-                List<string> chunks = new(originalText.Split(delims, StringSplitOptions.RemoveEmptyEntries));
-                // RemoveEmptyEntries drops empty pieces, so there are three chunks only when the
-                // text before, between and after the markers is non-empty. Adjacent markers give
-                // two chunks and skip straight to the injection step.
+                List<string> chunks = new(originalText.Split(delims, StringSplitOptions.None));
+                // Empty pieces are kept, so the text before, between and after the markers gives
+                // three chunks, any of which may be empty.
                 if (chunks.Count == 3)
                 {
                     // Save the partials that we injected previously as a fast way to determine if anything modified later on
