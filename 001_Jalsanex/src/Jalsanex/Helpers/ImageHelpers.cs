@@ -225,7 +225,7 @@ public static class ImageHelpers
             return imageSrc;
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
-        string cropURL = media.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+        string cropURL = media.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
         string QS = string.Empty;
         if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
@@ -263,7 +263,7 @@ public static class ImageHelpers
             return imageSrc;
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
-        string cropURL = mediaWithCrops.LocalCrops.GetCropUrl(cropAlias, new NoopImageUrlGenerator(), true, true) ?? string.Empty;
+        string cropURL = mediaWithCrops.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
         string QS = string.Empty;
         if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
@@ -375,7 +375,7 @@ public static class ImageHelpers
         // Limits are in rems with two decimals. A minimum of 0 or less, or a maximum of 9999 or
         // more, emits no rule. The pointer cursor is added only when the img itself carries the
         // click script.
-        imageTag = $"<img id=\"{imgID}\" class=\"{imageSettings.ImageCssClass}\" src=\"{safeSrc}\" alt=\"{imageDescription}\" raw-url=\"{safeSrc}\"{(string.IsNullOrEmpty(imageSettings.LinkUrl) ? clickScriptAttr : String.Empty)} style=\"{((imageSettings.MinWidthRems > 0 ? $"min-width: {imageSettings.MinWidthRems:N2}rem; " : String.Empty) + (imageSettings.MaxWidthRems < 9999 ? $"max-width: {imageSettings.MaxWidthRems:N2}rem;" : String.Empty) + (imageSettings.MinHeightRems > 0 ? $"min-height: {imageSettings.MinHeightRems:N2}rem; " : String.Empty) + (imageSettings.MaxHeightRems < 9999 ? $"max-height: {imageSettings.MaxHeightRems:N2}rem;" : String.Empty)).Trim() + (string.IsNullOrEmpty(imageSettings.LinkUrl) && !string.IsNullOrEmpty(clickScriptAttr) ? " cursor: pointer;" : String.Empty)}\" />";
+        imageTag = $"<img id=\"{imgID}\" class=\"{imageSettings.ImageCssClass}\" src=\"{safeSrc}\" alt=\"{imageDescription}\" raw-url=\"{safeSrc}\"{(string.IsNullOrEmpty(imageSettings.LinkUrl) ? clickScriptAttr : String.Empty)} style=\"{((imageSettings.MinWidthRems > 0 ? $"min-width: {imageSettings.MinWidthRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem; " : String.Empty) + (imageSettings.MaxWidthRems < 9999 ? $"max-width: {imageSettings.MaxWidthRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem;" : String.Empty) + (imageSettings.MinHeightRems > 0 ? $"min-height: {imageSettings.MinHeightRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem; " : String.Empty) + (imageSettings.MaxHeightRems < 9999 ? $"max-height: {imageSettings.MaxHeightRems.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}rem;" : String.Empty)).Trim() + (string.IsNullOrEmpty(imageSettings.LinkUrl) && !string.IsNullOrEmpty(clickScriptAttr) ? " cursor: pointer;" : String.Empty)}\" />";
 
         result = linkTag + imageTag + linkTagClose;
 
