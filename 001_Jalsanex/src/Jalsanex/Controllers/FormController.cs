@@ -270,16 +270,16 @@ namespace Jalsanex.Controllers
                             submissionData.Append(await GetAllFieldData(form, request, uploadedMedia, memberManager, false, culture));
 
                             // Save to database
-                            var sb = globalStateService.ContentService.Create(submissionName.ToString(), form.Key, "jalsanexFormSubmission");
-                            sb.SetValue("formContent", submissionData.ToString());
-                            sb.SetValue("rawContent", rawContent.Trim().Trim('{').Trim('}'));
+                            var submission = globalStateService.ContentService.Create(submissionName.ToString(), form.Key, "jalsanexFormSubmission");
+                            submission.SetValue("formContent", submissionData.ToString());
+                            submission.SetValue("rawContent", rawContent.Trim().Trim('{').Trim('}'));
                             if (uploadedMedia.Any())
                             {
-                                sb.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
+                                submission.SetValue("uploadedAttachments", string.Join(",", uploadedMedia.Values.SelectMany(x => x).Select(x => x.MediaUdi)));
                             }
 
-                            globalStateService.ContentService.Save(sb);
-                            globalStateService.ContentService.Publish(sb, ["*"]);
+                            globalStateService.ContentService.Save(submission);
+                            globalStateService.ContentService.Publish(submission, ["*"]);
                         }
                     }
 

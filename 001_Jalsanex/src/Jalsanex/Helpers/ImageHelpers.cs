@@ -226,12 +226,12 @@ public static class ImageHelpers
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
         string cropURL = media.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
-        string QS = string.Empty;
-        if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
+        string queryString = string.Empty;
+        if (cropURL.Contains('?')) queryString = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
         // query.
-        if (!QS.StartsWith('?')) QS = "?" + QS;
-        imageSrc = imageCropperValue.Src + QS;
+        if (!queryString.StartsWith('?')) queryString = "?" + queryString;
+        imageSrc = imageCropperValue.Src + queryString;
         return imageSrc;
     }
 
@@ -264,12 +264,12 @@ public static class ImageHelpers
         // The query string of this media item's own crop URL is reused, so the dark image gets the
         // same crop and size parameters as the light one.
         string cropURL = mediaWithCrops.GetCropUrl(cropAlias, UrlMode.Relative) ?? string.Empty;
-        string QS = string.Empty;
-        if (cropURL.Contains('?')) QS = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
+        string queryString = string.Empty;
+        if (cropURL.Contains('?')) queryString = cropURL.IndexOf('?') > -1 ? cropURL.Substring(cropURL.IndexOf('?'), cropURL.Length - cropURL.IndexOf('?')) : string.Empty;
         // A "?" is always present, so the result ends in a bare "?" when the crop URL has no
         // query.
-        if (!QS.StartsWith('?')) QS = "?" + QS;
-        imageSrc = imageCropperValue.Src + QS;
+        if (!queryString.StartsWith('?')) queryString = "?" + queryString;
+        imageSrc = imageCropperValue.Src + queryString;
         return imageSrc;
     }
 
