@@ -77,9 +77,7 @@ namespace Jalsanex.Helpers.Schema
 
 				// UpdateAsync is waited on and its result is returned, so a failed update reports
 				// false and any exception from it is caught by the surrounding try.
-				var updateResult = contentTypeService.UpdateAsync(actualDocumentType, Constants.Security.SuperUserKey).GetAwaiter().GetResult();
-
-				return updateResult.Success;
+				return contentTypeService.UpdateAsync(actualDocumentType, Constants.Security.SuperUserKey).GetAwaiter().GetResult().Success;
 			}
 			catch
 			{

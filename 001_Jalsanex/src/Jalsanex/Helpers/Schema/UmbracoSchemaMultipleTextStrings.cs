@@ -38,10 +38,8 @@ public static class UmbracoSchemaMultipleTextStrings
 
             // The task is awaited, so a failure inside CreateAsync reaches this catch, and the
             // operation result decides the return value.
-            var result = globalStateService.DataTypeService.CreateAsync(dataType, Umbraco.Cms.Core.Constants.Security.SuperUserKey)
-                .GetAwaiter().GetResult();
-
-            return result.Success;
+            return globalStateService.DataTypeService.CreateAsync(dataType, Umbraco.Cms.Core.Constants.Security.SuperUserKey)
+                .GetAwaiter().GetResult().Success;
         }
         catch
         {
