@@ -208,8 +208,10 @@ namespace Jalsanex.Controllers
                     // To prepare for email and/or database storage
                     StringBuilder submissionName = new();
 
+                    bool saveSubmissions = form.Value<bool>("saveSubmissions", culture);
+
                     // Uploaded files are collected for database storage and for the email
-                    if (form.Value<bool>("saveSubmissions", culture) || sendEmail)
+                    if (saveSubmissions || sendEmail)
                     {
                         submissionName = new();
 
@@ -259,7 +261,7 @@ namespace Jalsanex.Controllers
                         }
 
                         // Process it for database storage?
-                        if (form.Value<bool>("saveSubmissions", culture))
+                        if (saveSubmissions)
                         {
                             submissionName.TrimEnd(" - ", StringComparison.Ordinal);
                             if (submissionName.Length < 1)
