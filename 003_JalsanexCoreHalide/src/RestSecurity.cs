@@ -206,8 +206,7 @@ public static class RestSecurity
             if (statusCode.HasValue && ((int)statusCode.Value < 200 || (int)statusCode.Value > 299))
             {
                 var key = httpRequest.GetKeyFromToken();
-                var verifyResult = httpRequest.GetAuthorizationBearer().VerifyJwt(config.Base64Secret);
-                if (key is not null && verifyResult is not (Secrets.JwtStatus.Invalid or Secrets.JwtStatus.InvalidMissingExpiration or Secrets.JwtStatus.InvalidMissingPayload))
+                if (key is not null && httpRequest.GetAuthorizationBearer().VerifyJwt(config.Base64Secret) is not (Secrets.JwtStatus.Invalid or Secrets.JwtStatus.InvalidMissingExpiration or Secrets.JwtStatus.InvalidMissingPayload))
                 {
                     var failures = 0;
                     // Here the key is a Guid, so its string form gives the same cache keys that
