@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
@@ -61,6 +62,19 @@ public class EndpointsTests(SiteFactory site)
         Assert.Equal("", cleared["details"]!.GetValue<string>());
         Assert.False(System.IO.File.Exists(Path.Combine(cache, "old.webp")));
         Assert.Equal("Done", status["details"]!.GetValue<string>());
+
+        // A site's own key in Jalsanex:UtilityApiKey replaces the default one.
+        var configuration = site.Services.GetRequiredService<IConfiguration>();
+        configuration["Jalsanex:UtilityApiKey"] = "site-key";
+        try
+        {
+            Assert.Equal("Invalid key", JsonNode.Parse(await client.GetStringAsync($"/umbraco/api/utility/status?key={UtilityKey}"))!["details"]!.GetValue<string>());
+            Assert.NotEqual("Invalid key", JsonNode.Parse(await client.GetStringAsync($"/umbraco/api/utility/status?key=site-key"))!["details"]!.GetValue<string>());
+        }
+        finally
+        {
+            configuration["Jalsanex:UtilityApiKey"] = null;
+        }
     }
 
     [Theory]

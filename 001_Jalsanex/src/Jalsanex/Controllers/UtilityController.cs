@@ -25,10 +25,11 @@ namespace Jalsanex.Controllers
     {
         private readonly GlobalStateService _globalStateService;
         /// <summary>
-        /// Every action compares its key query parameter with this value. A mismatch still returns
+        /// Every action compares its key query parameter with this value, the setting
+        /// Jalsanex:UtilityApiKey (default "YOUR_UTILITY_API_KEY"). A mismatch still returns
         /// 200, with the details set to "Invalid key".
         /// </summary>
-        private const string Apikey = "YOUR_UTILITY_API_KEY";
+        private readonly string Apikey;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="UtilityController"/> class.
@@ -36,6 +37,7 @@ namespace Jalsanex.Controllers
         public UtilityController(GlobalStateService globalStateService)
         {
             _globalStateService = globalStateService;
+            Apikey = globalStateService.Configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_UTILITY_API_KEY";
         }
 
         /// <summary>

@@ -13,14 +13,16 @@ public static class UmbracoSchemaMakeRestCall
         GlobalStateService globalStateService)
     {
         var result = true;
+        // The key is baked into the URLs, so it is the UtilityController's key when the schema is installed.
+        var key = Uri.EscapeDataString(globalStateService.Configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_UTILITY_API_KEY");
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateMakeRestCallDataType(globalStateService.DataTypeService, new MakeRestCallDataTypeConfig
             {
                 Key = Identifiers.MakeRestCallClearCaches[0],
                 EditorName = Identifiers.MakeRestCallClearCaches.Name,
-                RestUrl = "/umbraco/api/utility/clearcaches/?key=YOUR_UTILITY_API_KEY",
-                StatusRestUrl = "/umbraco/api/utility/status/?endpoint=clearcaches&key=YOUR_UTILITY_API_KEY",
+                RestUrl = "/umbraco/api/utility/clearcaches/?key=" + key,
+                StatusRestUrl = "/umbraco/api/utility/status/?endpoint=clearcaches&key=" + key,
                 AbortRestUrl = "",
                 ButtonText = "Clear Caches",
                 PropertyEditorCollection = globalStateService.PropertyEditorCollection,
