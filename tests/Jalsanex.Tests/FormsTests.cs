@@ -34,6 +34,10 @@ public class FormsTests(SiteFactory site)
         var mailsBefore = Directory.Exists(mail) ? Directory.GetFiles(mail, "*.eml").Length : 0;
 
         var mediaId = await Upload(form, fields, Guid.NewGuid().ToString("N"));
+        // A file type that is not on the upload list, such as a web page, is refused.
+        using var page = new MultipartFormDataContent { { new ByteArrayContent("<p>Hi</p>"u8.ToArray()), "files", "page.html" } };
+        var refused = await site.CreateClient().PostAsync($"/umbraco/api/form/uploadfiles?key={Guid.NewGuid():N}&formId={form.Key}&fieldId={fields["attachments"]}", page);
+        Assert.Equal("One or more file types are not allowed", JsonNode.Parse(await refused.Content.ReadAsStringAsync())!["error"]!.GetValue<string>());
 
         var body = await Submit(form, fields, "Ann", "Hello there", attachments: $"[{mediaId}]");
 

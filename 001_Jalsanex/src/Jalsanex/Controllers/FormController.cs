@@ -43,6 +43,14 @@ namespace Jalsanex.Controllers
         private readonly IEmailSender emailSender = emailSender;
         private readonly IMemberManager memberManager = memberManager;
 
+        /// <summary>
+        /// File types that an anonymous visitor may upload to a form, where they become publicly
+        /// served media: the documents, audio, images and video that SaveTempFileAsMediaAndDelete
+        /// files by type (svg left out, as it can carry script) and plain office files.
+        /// </summary>
+        private static readonly string[] AllowedUploadExtensions = ["pdf", "doc", "docx", "xls", "xlsx", "ppt", "pptx", "odt", "ods", "odp", "rtf", "txt", "csv", "zip",
+            "mp3", "weba", "oga", "opus", "gif", "jpg", "jpeg", "png", "webp", "mp4", "webm", "ogv"];
+
         [AllowAnonymous]
         [HttpPost]
         public async ValueTask<IActionResult> SubmitForm()
@@ -385,6 +393,11 @@ namespace Jalsanex.Controllers
                     if (string.IsNullOrEmpty(fileName) || string.IsNullOrEmpty(StringExtensions.GetFileExtension(fileName)))
                     {
                         return new JsonResult(new { error = "One or more filenames are empty" });
+                    }
+
+                    if (!AllowedUploadExtensions.InvariantContains(StringExtensions.GetFileExtension(fileName).Trim('.')))
+                    {
+                        return new JsonResult(new { error = "One or more file types are not allowed" });
                     }
 
                     if (file.Length > maxSizeBytes)

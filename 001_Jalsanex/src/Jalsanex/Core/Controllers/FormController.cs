@@ -286,6 +286,8 @@ public class FormController : UmbracoApiController
                 var filename = ContentDispositionHeaderValue.Parse(file.ContentDisposition).FileName?.Trim('"');
                 if (string.IsNullOrEmpty(filename) || filename.GetFileExtension().IsEmpty())
                     return new JsonResult(new { message = "One or more filenames are empty" });
+                if (!AllowedUploadExtensions.InvariantContains(filename.GetFileExtension().Trim('.')))
+                    return new JsonResult(new { message = "One or more file types are not allowed" });
 
                 if (file.Length > maxFileSize)
                     return new JsonResult(new { message = fileSizeMessage });
@@ -504,6 +506,14 @@ public class FormController : UmbracoApiController
     }
 
     #region Submission Processing Helpers
+
+    /// <summary>
+    /// File types that an anonymous visitor may upload to a form, where they become publicly
+    /// served media: the documents, audio, images and video that SaveTempFileAsMediaAndDelete
+    /// files by type (svg left out, as it can carry script) and plain office files.
+    /// </summary>
+    private static readonly string[] AllowedUploadExtensions = ["pdf", "doc", "docx", "xls", "xlsx", "ppt", "pptx", "odt", "ods", "odp", "rtf", "txt", "csv", "zip",
+        "mp3", "weba", "oga", "opus", "gif", "jpg", "jpeg", "png", "webp", "mp4", "webm", "ogv"];
 
     private static string GetAkismetCommentType(Form form)
     {
