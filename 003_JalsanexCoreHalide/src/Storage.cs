@@ -61,8 +61,8 @@ namespace Jalsanex.Core.Halide {
 
                     var dir = new DirectoryInfo(sourcePath);
 
-                    // The throw is caught below, so a missing source copies nothing and reports
-                    // nothing.
+                    // The catch below passes the throw on, so a missing source reaches the caller,
+                    // as do a denied access or a full disk.
                     if (true != dir.Exists) {
                         throw new DirectoryNotFoundException(
                             $"Source directory does not exist or could not be found: {sourcePath}");
@@ -112,6 +112,7 @@ namespace Jalsanex.Core.Halide {
                     }
                 }
             } catch {
+                throw;
             }
         }
 

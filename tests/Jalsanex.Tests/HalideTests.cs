@@ -159,6 +159,24 @@ public sealed class HalideTests : IDisposable
         var packed = new Dictionary<string, string> { ["a"] = new string('x', 500) }.Package(true);
         Assert.True(packed.Length < 500);
         Assert.Equal(500, packed.UnPackage<Dictionary<string, string>>(true)["a"].Length);
+        Assert.Equal("hi", "hi".Package().UnPackage<string>());
+        Assert.Equal([1, 2], new List<int> { 1, 2 }.PackageAndEncode().DecodeAndUnPackage<List<int>>());
+
+        // Synchronizing copies a source item that the destination list lacks.
+        var destination = new List<Named> { new() { Name = "a" } };
+        Assert.False(Objects.Synchronize(new List<Named> { new() { Name = "a" }, new() { Name = "b" } }, destination));
+        Assert.Equal(["a", "b"], destination.Select(n => n.Name));
+    }
+
+    private sealed class Named
+    {
+        public string Name { get; set; } = string.Empty;
+    }
+
+    [Fact]
+    public async Task StorageCopyOfAMissingFolderFails()
+    {
+        await Assert.ThrowsAsync<DirectoryNotFoundException>(() => Jalsanex.Core.Halide.Storage.DirectoryCopy(Path.Combine(_root, "missing"), Path.Combine(_root, "copy")));
     }
 
     [Theory]

@@ -33,8 +33,8 @@ namespace Jalsanex.Core.Halide
                     var sourceDirectory = new DirectoryInfo(sourcePath);
                     if (!sourceDirectory.Exists)
                     {
-                        // This is caught by the method's own catch block, so a missing source ends
-                        // the copy without any exception reaching the caller.
+                        // The method's own catch block passes this on, so a missing source reaches
+                        // the caller, as do a denied access or a full disk.
                         throw new DirectoryNotFoundException("Source directory does not exist or could not be found: " + sourcePath);
                     }
                     else
@@ -85,7 +85,7 @@ namespace Jalsanex.Core.Halide
             }
             catch
             {
-
+                throw;
             }
         }
         // DirectoryPurge

@@ -53,7 +53,8 @@ namespace Jalsanex.Extensions
                 using (BsonDataWriter oWriter = new(oStream))
                 {
                     JsonSerializer serializer = new() { TypeNameHandling = TypeNameHandling.Objects };
-                    serializer.Serialize(oWriter, source);
+                    // BSON's root must be a document, so a simple value or a list is packaged under "value", as DeepCopy does.
+                    serializer.Serialize(oWriter, IsPackagedAsValue(typeof(T)) ? new Dictionary<string, T> { { "value", source } } : source);
                     bData = oStream.ToArray();
                 }
             }
@@ -83,8 +84,9 @@ namespace Jalsanex.Extensions
             using (MemoryStream oStream = new(source))
             using (BsonDataReader oReader = new(oStream))
             {
-                JsonSerializer serializer = new() { TypeNameHandling = TypeNameHandling.Objects };
-                return serializer.Deserialize<T>(oReader);
+                // Type names in the data are skipped, so outside data cannot choose which types are created.
+                JsonSerializer serializer = new() { TypeNameHandling = TypeNameHandling.None };
+                return IsPackagedAsValue(typeof(T)) ? serializer.Deserialize<Dictionary<string, T>>(oReader)["value"] : serializer.Deserialize<T>(oReader);
             }
         }
 
@@ -224,6 +226,9 @@ namespace Jalsanex.Extensions
         /// <returns></returns>
         public static Type GetUnderlyingType(this Type type) => type.GetElementType() ?? type.GetGenericArguments().FirstOrDefault() ?? type;
 
+        private static bool IsPackagedAsValue(Type type) =>
+            type.IsSimpleType() || (typeof(System.Collections.IEnumerable).IsAssignableFrom(type) && !typeof(System.Collections.IDictionary).IsAssignableFrom(type));
+
         private static object CopyCollection(object value)
         {
             if (value is string || value is not System.Collections.IEnumerable || !value.GetType().IsSerializable)
@@ -307,7 +312,20 @@ namespace Jalsanex.Extensions
                         if (sourceItem != null && destinationItem != null) 
                             syncSucceeded = Synchronize(sourceItem, destinationItem, listSortProperty, ignoredProperties, compareOnly, maxDepth - 1) && syncSucceeded;
                         else if (sourceItem != null || destinationItem != null)
+                        {
                             syncSucceeded = false;
+                            // A source item with no destination item is copied into the first null slot, or added at the end.
+                            if (sourceItem != null && !compareOnly && destinationIterator is System.Collections.IList destinationList)
+                            {
+                                destinationItem = sourceItem.GetType().IsSimpleType() ? sourceItem : Activator.CreateInstance(sourceItem.GetType());
+                                if (destinationItem != sourceItem)
+                                    Synchronize(sourceItem, destinationItem, listSortProperty, ignoredProperties, compareOnly, maxDepth - 1);
+                                if (destinationList.IndexOf(null) is int nullIndex and >= 0)
+                                    destinationList[nullIndex] = destinationItem;
+                                else
+                                    destinationList.Add(destinationItem);
+                            }
+                        }
                     }
 
                 }
@@ -565,9 +583,10 @@ namespace Jalsanex.Extensions
             
             using MemoryStream oStream = new(data);
             using BsonDataReader oReader = new(oStream);
+            // Type names in the data are skipped, so outside data cannot choose which types are created.
             JsonSerializer serializer = new()
             {
-                TypeNameHandling = TypeNameHandling.Objects
+                TypeNameHandling = TypeNameHandling.None
             };
 
             Dictionary<string, T> rawData = serializer.Deserialize<Dictionary<string, T>>(oReader);
