@@ -37,9 +37,14 @@ public class InstallTests(SiteFactory site)
             Assert.Equal(UmbracoSchema.SchemaVersion, scope.Database.Fetch<JalsanexSettingsTable>("select * from jalsanex_settings").Single().Build);
         }
 
-        // A later start finds the recorded build and changes nothing.
+        // A later start finds the recorded build and changes nothing; a retried install reuses the
+        // data types that it made.
         Assert.True(UmbracoSchema.CreateUpdateSchema(globalState));
+        Assert.True(UmbracoSchemaMultipleTextStrings.CreateUpdate(globalState));
         Assert.Equal(tree, Tree());
         Assert.Single(content.GetRootContent(), c => c.ContentType.Alias == Identifiers.HomePage.Alias);
+
+        // A media type that the service refuses to store (its parent does not exist) is not valid.
+        Assert.False(new MediaTypeBase(new MediaTypeDto { MediaTypeService = globalState.MediaTypeService, Name = "Orphan", Alias = "orphan", Icon = "icon-picture", ParentId = 987654 }).IsValid);
     }
 }

@@ -29,6 +29,12 @@ public static class UmbracoSchemaMultipleTextStrings
 
         try
         {
+            // A later run, such as a retried install, reuses the data type it created before.
+            if (globalStateService.DataTypeService.GetAsync(Identifiers.CategoriesMultipleTextStrings[0]).GetAwaiter().GetResult() != null)
+            {
+                return true;
+            }
+
             // Parent id -1 places the data type at the root.
             var dataType = new DataType(editor, globalStateService.ConfigurationEditorJsonSerializer, -1)
             {

@@ -174,9 +174,14 @@ public class MediaTypeBase
         _mediaTypeObject.ListView = ListView;
       }
 
-      // Save's result is ignored, so this returns true even when the service rejects the change.
-      Save();
-      return true;
+      // A save that the service rejects is a failure too, so IsValid turns false.
+      if (Save())
+      {
+        return true;
+      }
+
+      _mediaTypeObject = null;
+      return false;
     }
     catch (Exception e)
     {
