@@ -46,6 +46,20 @@ public class SiteServicesTests(SiteFactory site)
         Assert.Equal(written, File.GetLastWriteTimeUtc(path));
     }
 
+    [Fact]
+    public async Task EnsureAppSettingsFillsASectionThatIsNull()
+    {
+        var folder = Path.Combine(site.ContentRoot, "null-section");
+        Directory.CreateDirectory(folder);
+        var path = Path.Combine(folder, "appsettings.json");
+        File.WriteAllText(path, """{"Jalsanex":{"Caching":null}}""");
+
+        await using var app = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = folder }).Build();
+        app.EnsureAppSettings();
+
+        Assert.IsType<JsonObject>(JsonNode.Parse(File.ReadAllText(path))!["Jalsanex"]!["Caching"]);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -145,9 +159,36 @@ public class SiteServicesTests(SiteFactory site)
     [Fact]
     public void GetValueCollectsEveryWildcardMatch()
     {
-        var json = JsonDocument.Parse("""{"pages":[{"title":"Home"},{"title":"About"}]}""").RootElement;
+        var json = JsonDocument.Parse("""{"pages":[{"title":"Home","n":1},{"title":"About","n":2}]}""").RootElement;
 
         Assert.Equal(["Home", "About"], json.GetValue<string[]>("$.pages[*].title")!);
         Assert.Equal(2, json.GetValue<JsonArray>("$.pages.*")!.Count);
+        // Matches that are not strings give the default; a search that matches nothing gives null.
+        Assert.Null(json.GetValue<string[]>("$.pages[*].n"));
+        Assert.Null(json.GetProperty("pages").EnumerateArray().GetJsonElementByPropertyValue("$.title", "Contact"));
+    }
+
+    [Fact]
+    public void JsonNumbersKeepTheirDigitsAndRecastInvariant()
+    {
+        Assert.Equal("0.123456789", JsonDocument.Parse("""{"ratio":0.123456789}""").RootElement.GetValue<string>("$.ratio"));
+
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5d, "1.5".ReCastByType("Double"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void JsonColumnReferencesBecomeSqlColumns()
+    {
+        Assert.Equal("select [a], [ab] from t", Jsons.ProcessJsonColumnReferences("select $$.a, $$.ab from t"));
+        Assert.Contains("with ([price] decimal(18,2) '$.price')", Jsons.GenerateQueryOuterApplyStatements("$$.price:decimal(18,2)\nselect [price] from t"));
     }
 }

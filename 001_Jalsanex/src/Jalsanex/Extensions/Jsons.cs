@@ -126,8 +126,8 @@ public static class Jsons
         }
 
         // Numbers are rendered as text with the narrowest type tried first, so 42 becomes "42",
-        // not "42.0". Non-integers go through float before double, e.g. 0.123456789 becomes
-        // "0.12345679".
+        // not "42.0". A non-integer goes through float only when float holds it exactly, e.g. 0.5;
+        // 0.123456789 goes through double and stays "0.123456789".
         if (typeof(T) == typeof(string) && element.ValueKind == JsonValueKind.Number)
         {
             if (element.TryGetInt32(out int asInt))
@@ -140,7 +140,7 @@ public static class Jsons
                 return (T?)(object)asLong.ToString();
             }
 
-            if (element.TryGetSingle(out float asFloat))
+            if (element.TryGetSingle(out float asFloat) && asFloat == element.GetDouble())
             {
                 return (T?)(object)asFloat.ToString(CultureInfo.InvariantCulture);
             }
@@ -158,10 +158,10 @@ public static class Jsons
             return (T?)(object)(element.GetString() ?? defaultValue as string ?? string.Empty);
         }
 
-        if (typeof(T) == typeof(string[]))
+        if (typeof(T) == typeof(string[]) && elements.All(o => o.ValueKind is JsonValueKind.String or JsonValueKind.Null))
         {
-            // Uses every match, not just the first. Each match must be a JSON string or null,
-            // since GetString throws on other kinds.
+            // Uses every match, not just the first. A match of another kind, such as a number,
+            // gives defaultValue, since GetString throws on it.
             return (T?)(object)elements.Select(o => o.GetString() ?? string.Empty).ToArray();
         }
 
@@ -277,7 +277,7 @@ public static class Jsons
     /// <param name="propertyValue">The string value to match at the specified property path.</param>
     /// <returns>A nullable JsonElement that contains the first matching element, or null if no element matches the specified property value.</returns>
     public static JsonElement? GetJsonElementByPropertyValue(this IEnumerable<JsonElement> documents, string jsonPath, string propertyValue) =>
-        documents.FirstOrDefault(d => string.Equals(d.GetValue<string>(jsonPath), propertyValue));
+        documents.Where(d => string.Equals(d.GetValue<string>(jsonPath), propertyValue)).Select(d => (JsonElement?)d).FirstOrDefault();
 
     /// <summary>
     /// The JsonObject indexer gives null both for a missing key and for an explicit JSON null, so
@@ -344,7 +344,7 @@ public static class Jsons
         // the stored node, so changes to it land in jsonObject.
         if (jsonObject != null && jsonObject[key]?.AsObject() == null)
         {
-            jsonObject.Add(key, new JsonObject());
+            jsonObject[key] = new JsonObject();
         }
 
         return jsonObject?[key]?.AsObject();
@@ -756,8 +756,9 @@ public static class Jsons
         }
         else if (valueType == "Boolean")
         {
-            // Every branch parses the ToString form with current-culture rules. On failure the
-            // original object is returned unchanged, not null.
+            // Every branch parses the ToString form, with current-culture rules except for Float,
+            // Double and Decimal, which read and write the invariant form, so "1.5" is one and a
+            // half on any machine. On failure the original object is returned unchanged, not null.
             if (bool.TryParse(objectValue?.ToString(), out bool boolValue))
             {
                 convertedValue = boolValue;
@@ -814,21 +815,21 @@ public static class Jsons
         }
         else if (valueType == "Float")
         {
-            if (float.TryParse(objectValue?.ToString(), out float floatValue))
+            if (float.TryParse(Convert.ToString(objectValue, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out float floatValue))
             {
                 convertedValue = floatValue;
             }
         }
         else if (valueType == "Double")
         {
-            if (double.TryParse(objectValue?.ToString(), out double doubleValue))
+            if (double.TryParse(Convert.ToString(objectValue, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out double doubleValue))
             {
                 convertedValue = doubleValue;
             }
         }
         else if (valueType == "Decimal")
         {
-            if (decimal.TryParse(objectValue?.ToString(), out decimal decimalValue))
+            if (decimal.TryParse(Convert.ToString(objectValue, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out decimal decimalValue))
             {
                 convertedValue = decimalValue;
             }
@@ -891,7 +892,7 @@ public static class Jsons
         // The lookbehind (^ or \n) and lookahead (\s*$) with Multiline mean a declaration must sit
         // alone on its own line, e.g. "$$.customer.name:varchar(max)". Declarations written inline
         // inside other SQL are not matched here and stay in the query.
-        Regex columnPattern = new(@"(?<=^|\n)\s*\$\$\.([a-zA-Z\d_\.\]\[]+):(tinyint|smallint|int|bigint|numeric|decimal|smallmoney|money|float|real|char|nchar|uniqueidentifier|text|ntext|varchar|nvarchar|smalldatetime|datetimeoffset|datetime2|datetime|date|time|bit)(\([\d]+\))*(\(max\))*(?=\s*$)",
+        Regex columnPattern = new(@"(?<=^|\n)\s*\$\$\.([a-zA-Z\d_\.\]\[]+):(tinyint|smallint|int|bigint|numeric|decimal|smallmoney|money|float|real|char|nchar|uniqueidentifier|text|ntext|varchar|nvarchar|smalldatetime|datetimeoffset|datetime2|datetime|date|time|bit)(\([\d]+(?:,\s*[\d]+)?\))*(\(max\))*(?=\s*$)",
             RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         //column name-alize our new columns
@@ -1304,7 +1305,7 @@ public static class Jsons
         StringBuilder query = new(nativeQuery);
         // Unlike the multi-column pattern this one is not line-anchored, so a declaration is found
         // anywhere, including right after FROM or inside a line of other SQL.
-        Regex columnPattern = new(@"\$\$\.([a-zA-Z\d_\.\]\[]+):(tinyint|smallint|int|bigint|numeric|decimal|smallmoney|money|float|real|char|nchar|uniqueidentifier|text|ntext|varchar|nvarchar|smalldatetime|datetimeoffset|datetime2|datetime|date|time|bit)(\([\d]+\))*(\(max\))*",
+        Regex columnPattern = new(@"\$\$\.([a-zA-Z\d_\.\]\[]+):(tinyint|smallint|int|bigint|numeric|decimal|smallmoney|money|float|real|char|nchar|uniqueidentifier|text|ntext|varchar|nvarchar|smalldatetime|datetimeoffset|datetime2|datetime|date|time|bit)(\([\d]+(?:,\s*[\d]+)?\))*(\(max\))*",
             RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         // A declaration written directly after FROM turns into "from outer apply openjson(", which
@@ -1384,10 +1385,11 @@ public static class Jsons
         while (renameMatches.Count > 0)
         {
             Match match = renameMatches.First();
-            // The column name contains no "$$.", so the replacement cannot be matched again. Every
-            // occurrence of the same path is rewritten at once, e.g. "$$.demographics.gender"
-            // becomes "[demographics_gender]" everywhere in the query.
-            query.Replace(match.Value, match.Value.JsonPathToSqlColumnName());
+            // The column name contains no "$$.", so the replacement cannot be matched again. Only
+            // this match is rewritten, e.g. "$$.demographics.gender" becomes "[demographics_gender]",
+            // so a longer path that starts with the same text, such as "$$.demographics.genders",
+            // keeps its own name.
+            query.Remove(match.Index, match.Length).Insert(match.Index, match.Value.JsonPathToSqlColumnName());
             renameMatches = reArrangeJsonColumnPattern.Matches(query.ToString());
         }
 
