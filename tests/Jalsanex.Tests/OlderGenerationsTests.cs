@@ -98,6 +98,15 @@ public class OlderGenerationsTests
         Assert.Equal(7L, copy.PropertySetList("items")[0]["n"]);
         copy["title"] = "Changed";
         Assert.False(dso.ObjectsAreEqual(copy));
+
+        // A clone's loaded state keeps its own nested lists; an int equals a long of the same
+        // value; lists of other lengths differ.
+        var clone = new DsObject();
+        dso.CloneDsObjectTo(clone);
+        clone.PropertySetList("items").Add(new DsPropertySet().Add("n", 8L));
+        Assert.Single((List<DsPropertySet>)clone.OriginalProperties["items"]);
+        Assert.True(DsObject.PropertySetsAreEqual(new DsPropertySet().Add("n", 7), new DsPropertySet().Add("n", 7L)));
+        Assert.False(DsObject.PropertySetsAreEqual(clone.OriginalProperties, clone.Properties));
         Assert.Throws<Exception>(() => dso.Add("a.b", 1));
     }
 

@@ -429,17 +429,19 @@ public class DsObject
                         }
                     else if (pair.Value?.GetType() == typeof(Guid))
                         {
-                        // From here on, the second value is cast to the first value's type. A
-                        // mismatch, such as an int against a long, throws InvalidCastException.
+                        // From here on, the second value is cast to the first value's type, except
+                        // that whole numbers compare as long, so an int matches the same value read
+                        // back as a long. Another mismatch, such as a decimal against a double,
+                        // throws InvalidCastException.
                         Modified |= ((Guid?)pair.Value != (Guid?)(dictionary2[pair.Key] ?? default(Guid)));
                         }
                     else if (pair.Value?.GetType() == typeof(int))
                         {
-                        Modified |= ((int?)pair.Value != (int?)(dictionary2[pair.Key] ?? 0));
+                        Modified |= ((int)pair.Value! != Convert.ToInt64(dictionary2[pair.Key] ?? 0));
                         }
                     else if (pair.Value?.GetType() == typeof(long))
                         {
-                        Modified |= ((long?)pair.Value != (long?)(dictionary2[pair.Key] ?? 0L));
+                        Modified |= ((long)pair.Value! != Convert.ToInt64(dictionary2[pair.Key] ?? 0L));
                         }
                     else if (pair.Value?.GetType() == typeof(decimal))
                         {
@@ -463,8 +465,9 @@ public class DsObject
                         }
                     else if ((pair.Value?.GetType() == typeof(List<DsPropertySet>)) || (pair.Value?.GetType() == typeof(IEnumerable<DsPropertySet>)))
                         {
-                        // Each item of the first list must equal some item of the second. Order
-                        // and counts are not checked, so [A] against [A, B] counts as equal.
+                        // The lists must hold as many items, and each item of the first must equal
+                        // some item of the second. Order is not checked.
+                        Modified |= (((List<DsPropertySet>?)pair.Value)?.Count ?? 0) != (((List<DsPropertySet>?)dictionary2[pair.Key])?.Count ?? 0);
                         foreach (DsPropertySet item1 in (List<DsPropertySet>?)pair.Value ?? new List<DsPropertySet>())
                             {
                             bool br = false;
@@ -544,9 +547,9 @@ public class DsObject
 
         // Clear existing properties
         dso2.Properties.Clear();
-        // Both sets receive the same cloned values, so the target starts with Properties equal to
-        // OriginalProperties. Nested sets and lists are the same instances in both, so editing one
-        // in place also changes the other.
+        // Both sets receive equal cloned values, so the target starts with Properties equal to
+        // OriginalProperties. OriginalProperties gets its own copy of each value, so editing a
+        // nested set or list of Properties in place leaves it as it was.
         dso2.OriginalProperties.Clear();
 
         // Populate the Properties
@@ -557,7 +560,7 @@ public class DsObject
             dso2.Properties.Add(propertyItem.Key, propertyItem.Value);
 
             // Replicate the properties to OrigionalProperties as that is what Halide expects after an object is retrieved (it is then cloned at that point)
-            dso2.OriginalProperties.Add(propertyItem.Key, propertyItem.Value);
+            dso2.OriginalProperties.Add(propertyItem.Key, CloneProperties(new DsPropertySet { [propertyItem.Key] = propertyItem.Value })[propertyItem.Key]);
             }
 
         // Clear out the lineage and repopulate
