@@ -19,6 +19,9 @@ public static class Scss
             var partials = new List<string>();
             var oldList = new List<string>();
 
+            // Normalize absolute path
+            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? string.Empty : Path.DirectorySeparatorChar.ToString()) + absolutePath.Trim('/').Replace("/", Path.DirectorySeparatorChar.ToString());
+
             // Read the requested SCSS file
             string scss = await File.ReadAllTextAsync(Path.Combine(absolutePath, scssFilename));
             // Lowercased and wrapped in slashes so it can serve as a prefix that is stripped from
@@ -30,9 +33,6 @@ public static class Scss
                 "// $HALIDE_PARTIALS:BEGIN",
                 "// $HALIDE_PARTIALS:END"
             };
-
-            // Normalize absolute path
-            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? string.Empty : Path.DirectorySeparatorChar.ToString()) + absolutePath.Trim('/').Replace("/", Path.DirectorySeparatorChar.ToString());
 
             if (scss.Length > delims[0].Length + delims[1].Length)
             {

@@ -28,19 +28,19 @@ public static class Scss
             var partials = new List<string>();
             var oldList = new List<string>();
 
-            // The file is read before absolutePath is rebuilt below; later paths, including the
-            // write, use the rebuilt form.
+            // On non-Windows a leading separator is added back after trimming, so the path stays
+            // absolute. On Windows none is added, so a drive-letter path keeps its form.
+            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? string.Empty : Path.DirectorySeparatorChar.ToString()) +
+                           absolutePath.Trim('/')
+                               .Replace("/", Path.DirectorySeparatorChar.ToString());
+
+            // The file is read from the rebuilt absolutePath, the same path that the write uses.
             var scssFileText = await File.ReadAllTextAsync(Path.Combine(absolutePath, scssFilename));
 
             // Example: "Styles/" becomes "/styles/". The lower-casing also applies to partial
             // paths, which matters on case-sensitive file systems.
             var newScssPath = "/" + scssPath.ToLower().Trim('/') + "/";
             var delims = new[] { "// $HALIDE_PARTIALS:BEGIN", "// $HALIDE_PARTIALS:END" };
-            // On non-Windows a leading separator is added back after trimming, so the path stays
-            // absolute. On Windows none is added, so a drive-letter path keeps its form.
-            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? string.Empty : Path.DirectorySeparatorChar.ToString()) +
-                           absolutePath.Trim('/')
-                               .Replace("/", Path.DirectorySeparatorChar.ToString());
 
             // ReSharper disable once InvertIf
             if (scssFileText.Length > delims[0].Length + delims[1].Length

@@ -33,8 +33,10 @@ public static class Scss
             // - The double quotes can also be single quotes
             List<string> partials = new();
             List<string> oldList = new();
-            // This reads from absolutePath before it is normalised below. The write further down
-            // uses the normalised form.
+            // Make sure our absolute path starts with the platform path character and otherwise segment it into the correct way
+            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? String.Empty : Path.DirectorySeparatorChar.ToString()) + absolutePath.Trim('/').Replace("/", Path.DirectorySeparatorChar.ToString());
+
+            // This reads from the normalised absolutePath, the same path that the write further down uses.
             string originalText = await File.ReadAllTextAsync(Path.Combine(absolutePath, scssFilename));
             // This is normalised to lowercase with exactly one leading and trailing slash, e.g.
             // "Css/Site" becomes "/css/site/". Later matches against folder paths rely on this
@@ -43,8 +45,6 @@ public static class Scss
             // Our insertion markers; the insertion will be done inline between BEGIN and END
             string[] delims = { "// $HALIDE_PARTIALS:BEGIN", "// $HALIDE_PARTIALS:END" };
             
-            // Make sure our absolute path starts with the platform path character and otherwise segment it into the correct way
-            absolutePath = (Identify.GetOsPlatformName() == "Windows" ? String.Empty : Path.DirectorySeparatorChar.ToString()) + absolutePath.Trim('/').Replace("/", Path.DirectorySeparatorChar.ToString());
 
             // We can only insert when we find both markers, so...
             // Check if both markers are there and also correctly positioned
