@@ -25,11 +25,17 @@ namespace Jalsanex.Controllers
     {
         private readonly GlobalStateService _globalStateService;
         /// <summary>
-        /// Every action compares its key query parameter with this value, the setting
-        /// Jalsanex:UtilityApiKey (default "YOUR_UTILITY_API_KEY"). A mismatch still returns
-        /// 200, with the details set to "Invalid key".
+        /// Every action compares its key query parameter with this value, from ConfiguredApikey. A
+        /// mismatch still returns 200, with the details set to "Invalid key".
         /// </summary>
         private readonly string Apikey;
+
+        /// <summary>
+        /// The setting Jalsanex:UtilityApiKey, or "YOUR_UTILITY_API_KEY" when it is not set; the
+        /// schema writes the same key into the Clear Caches button's URLs.
+        /// </summary>
+        internal static string ConfiguredApikey(Microsoft.Extensions.Configuration.IConfiguration configuration) =>
+            configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_UTILITY_API_KEY";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="UtilityController"/> class.
@@ -37,7 +43,7 @@ namespace Jalsanex.Controllers
         public UtilityController(GlobalStateService globalStateService)
         {
             _globalStateService = globalStateService;
-            Apikey = globalStateService.Configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_UTILITY_API_KEY";
+            Apikey = ConfiguredApikey(globalStateService.Configuration);
         }
 
         /// <summary>

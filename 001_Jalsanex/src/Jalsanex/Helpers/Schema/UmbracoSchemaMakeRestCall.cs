@@ -14,7 +14,7 @@ public static class UmbracoSchemaMakeRestCall
     {
         var result = true;
         // The key is baked into the URLs, so it is the UtilityController's key when the schema is installed.
-        var key = Uri.EscapeDataString(globalStateService.Configuration["Jalsanex:UtilityApiKey"] ?? "YOUR_UTILITY_API_KEY");
+        var key = Uri.EscapeDataString(Controllers.UtilityController.ConfiguredApikey(globalStateService.Configuration));
 
         if (result)
             result = UmbracoSchemaDataTypeHelpers.TryCreateMakeRestCallDataType(globalStateService.DataTypeService, new MakeRestCallDataTypeConfig
